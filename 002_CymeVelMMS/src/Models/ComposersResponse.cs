@@ -1,0 +1,33 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using CymeVel.MMS.Interfaces;
+
+namespace CymeVel.MMS.Models
+{
+    /// <summary>
+    /// Serializable represenation of MMS Composers response
+    /// </summary>
+    [XmlRoot("Composers")]
+    public class ComposersResponse : IItemsResponse
+    {
+        /// <summary>
+        /// Same paging attributes as the other item responses.
+        /// </summary>
+        [XmlAttribute("total")]
+        public int Total { get; set; }
+        [XmlAttribute("start")]
+        public int Start { get; set; }
+        [XmlAttribute("more")]
+        public bool More { get; set; }
+        [XmlElement("Composer")]
+        public List<MMSComposer> Composers { get; set; }
+
+		/// <summary>
+		/// Exposes the composers through the shared IItemsResponse view.
+		/// </summary>
+		[XmlIgnore]
+		public IEnumerable Items => Composers;
+    }
+}

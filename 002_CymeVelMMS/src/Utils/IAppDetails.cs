@@ -1,0 +1,7 @@
+namespace CymeVel.MMS.Utils
+{
+    public interface IAppDetails
+    {
+        string GetVersionNumber();
+    }
+}
