@@ -24,7 +24,6 @@ using CymeVel.MMS.Interfaces;
 using CymeVel.MMS.Utils;
 using CymeVel.Services;
 using WebClient = CymeVel.MMS.Utils.WebClient;
-using Xamarin.Behaviors;
 using CymeVel.Common.Services;
 using CymeVel.Common.Services.REST;
 using CymeVel.Common.Interfaces;

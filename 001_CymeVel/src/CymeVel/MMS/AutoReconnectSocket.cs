@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using CymeVel.MMS.Enums;
 using CymeVel.MMS.Interfaces;
 using CymeVel.MMS.Models;
+using Serilog.MMS;
 
 namespace CymeVel.MMS
 {
@@ -89,7 +90,7 @@ namespace CymeVel.MMS
 
         public async Task Disconnect()
         {
-            await Disconnect(_socket, MMSDisconnectReason.Normal);
+            await Disconnect(_socket, MMSDisconnectReason.Client);
         }
 
         public async Task<bool> Send(string command)
@@ -199,7 +200,7 @@ namespace CymeVel.MMS
             // from an earlier Connect, there is nothing to reconnect to.
             if (IsConnected)
             {
-                await Disconnect(_socket, MMSDisconnectReason.Reconnecting);
+                await Disconnect(_socket, MMSDisconnectReason.AutoReconnect);
             }
 
             if (!string.IsNullOrEmpty(_host))
@@ -313,7 +314,7 @@ namespace CymeVel.MMS
                 _logger.InContext(nameof(StartReceivingData)).Error(exception, "Exception while receiving data from socket");
                 // Passing this socket rather than _socket means a socket already replaced only
                 // raises ConnectionLost.
-                await Disconnect(socket, MMSDisconnectReason.Undefined);
+                await Disconnect(socket, MMSDisconnectReason.DataReceivingFailure);
             }
         }
 
@@ -334,7 +335,7 @@ namespace CymeVel.MMS
                     }
 
                     // A receive timeout or reset surfaces here as an exception and ends in a
-                    // disconnect with the Undefined reason.
+                    // disconnect with the DataReceivingFailure reason.
                     length = operation.Socket.EndReceive(result);
                 }
 
@@ -350,13 +351,13 @@ namespace CymeVel.MMS
                 else
                 {
                     _logger.InContext(nameof(OnDataReceived)).Warning("Received 0 bytes from socket");
-                    await Disconnect(operation.Socket, MMSDisconnectReason.ZeroBytesReceived);
+                    await Disconnect(operation.Socket, MMSDisconnectReason.NoDataReceived);
                 }
             }
             catch (Exception exception)
             {
                 _logger.InContext(nameof(OnDataReceived)).Error(exception, "Exception while receiving data from socket");
-                await Disconnect(operation.Socket, MMSDisconnectReason.Undefined);
+                await Disconnect(operation.Socket, MMSDisconnectReason.DataReceivingFailure);
             }
         }
 

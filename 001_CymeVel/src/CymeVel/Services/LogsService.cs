@@ -12,6 +12,7 @@ using Serilog.Core;
 using Serilog.Enrichers;
 using Serilog.Events;
 using Serilog.Formatting.Display;
+using Serilog.MMS;
 using Serilog.Sinks;
 using Serilog.Sinks.RollingFile;
 using CymeVel.Common.Services;

@@ -21,8 +21,10 @@ using CymeVel.Common.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using String = Java.Lang.String;
+using TextChangedEventArgs = Android.Text.TextChangedEventArgs;
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(DroidAutoCompleteTextBox), typeof(CymeVel.Droid.CustomRenderers.AutoCompleteTextBoxRenderer))]
 namespace CymeVel.Droid.CustomRenderers
 {
     [Obsolete]

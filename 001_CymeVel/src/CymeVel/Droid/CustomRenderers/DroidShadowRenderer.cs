@@ -61,6 +61,12 @@ namespace CymeVel.Droid.CustomRenderers
 			return (int) TypedValue.ApplyDimension (ComplexUnitType.Dip, (float)input, Resources.DisplayMetrics);
 		}
 
+		private void SetOuterPadding()
+		{
+			var padding = DpToPixels (Element.OuterPadding);
+			Control.SetPadding (padding, padding, padding, padding);
+		}
+
 		private void SetElevation()
 		{
 			Control.GetChildAt (0).Elevation = Element.Elevation;

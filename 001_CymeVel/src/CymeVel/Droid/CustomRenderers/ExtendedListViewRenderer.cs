@@ -16,6 +16,7 @@ using ListView = Android.Widget.ListView;
 using PropertyChangedEventArgs = System.ComponentModel.PropertyChangedEventArgs;
 using TimeSpan = System.TimeSpan;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedListView), typeof(ExtendedListViewRenderer))]
 namespace CymeVel.Droid.CustomRenderers
 {
 	public class ExtendedListViewRenderer : ListViewRenderer, Android.Widget.AdapterView.IOnItemLongClickListener, IItemMovedHandler, View.IOnTouchListener

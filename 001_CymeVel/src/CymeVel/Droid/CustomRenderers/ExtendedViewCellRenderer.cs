@@ -3,7 +3,9 @@ using Android.Views;
 using CymeVel.Droid.Utils;
 using Xamarin.Forms.Platform.Android;
 using CymeVel.Common.Controls;
+using CymeVel.Droid.CustomRenderers.ListView_Recording;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedViewCell), typeof(CymeVel.Droid.CustomRenderers.ExtendedViewCellRenderer))]
 namespace CymeVel.Droid.CustomRenderers
 {
   public class ExtendedViewCellRenderer : ViewCellRenderer

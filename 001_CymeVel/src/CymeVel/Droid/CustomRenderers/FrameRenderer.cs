@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using FrameRenderer = Xamarin.Forms.Platform.Android.FrameRenderer;
 
+[assembly: ExportRenderer(typeof(Frame), typeof(CymeVel.Droid.CustomRenderers.FrameRenderer))]
 namespace CymeVel.Droid.CustomRenderers
 {
     public class FrameRenderer : Xamarin.Forms.Platform.Android.FrameRenderer

@@ -9,7 +9,7 @@ using ProgressBar = CymeVel.Common.Controls.ProgressBar;
 [assembly: ExportRenderer (typeof(ProgressBar), typeof(ProgressBarRenderer))]
 namespace CymeVel.Droid.CustomRenderers
 {
-	public class ProgressBarRenderer : ViewRenderer<ProgressBar, DroidProgressBar>
+	public class ProgressBarRenderer : ViewRenderer<ProgressBar, DroidBusyIndicator>
 	{
 		protected override void OnElementChanged (ElementChangedEventArgs<ProgressBar> e)
 		{
@@ -17,7 +17,7 @@ namespace CymeVel.Droid.CustomRenderers
 
 			if (Control == null && Element != null)
 			{
-				var progressBar = new DroidProgressBar (Context, null);
+				var progressBar = new DroidBusyIndicator (Context, null);
 
 				// The native control must be set first because every Update method writes through
 				// Control.
@@ -78,7 +78,7 @@ namespace CymeVel.Droid.CustomRenderers
 
 		void UpdateProgress ()
 		{
-			Control.Progress = Element.ProgressValue;
+			Control.SetProgress (Element.ProgressValue);
 		}
 	}
 }

@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using TimePicker = Xamarin.Forms.TimePicker;
 
+[assembly: ExportRenderer(typeof(TimePicker), typeof(CymeVel.Droid.CustomRenderers.TimePickerRenderer))]
 namespace CymeVel.Droid.CustomRenderers
 {
     [Obsolete]

@@ -8,6 +8,7 @@ using Android.OS;
 using Android.Runtime;
 using Java.Lang;
 using Serilog;
+using Serilog.MMS;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -281,7 +282,7 @@ namespace CymeVel.Droid.SystemAudioControls
 		{
 			var builder = new PlaybackState.Builder();
 			_connection.GetProperty<int>("TrackTime");
-			bool playing = _connection.GetProperty<int>("PlayState") == (int)MMSChangeableProperties_PlayStateValues.mmscpsv_PLAYING;
+			bool playing = _connection.GetProperty<int>("PlayState") == RestConsts.PlayingState;
 			bool prevLimit = _connection.GetProperty<bool>("SkipPrevAvailable");
 			bool playPauseLimit = _connection.GetProperty<bool>("PlayPauseAvailable");
 			bool nextLimit = _connection.GetProperty<bool>("SkipNextAvailable"); ;
@@ -416,26 +417,26 @@ namespace CymeVel.Droid.SystemAudioControls
 
 			switch (action)
 			{
-				case IntentActionTogglePlayback:
-					_connection.Send(MMSCommand.mmsc_PLAYPAUSETOGGLE);
+				case Consts.ActionTogglePlayback:
+					_connection.Send(MMSCommand.PlayPause);
 					break;
-				case IntentActionPlay:
-					_connection.Send(MMSCommand.mmsc_PLAY);
+				case Consts.ActionPlay:
+					_connection.Send(MMSCommand.Play);
 					break;
-				case IntentActionPause:
-					_connection.Send(MMSCommand.mmsc_PAUSE);
+				case Consts.ActionPause:
+					_connection.Send(MMSCommand.Pause);
 					break;
-				case IntentActionStop:
-					_connection.Send(MMSCommand.mmsc_STOP);
+				case Consts.ActionStop:
+					_connection.Send(MMSCommand.Stop);
 					break;
-				case IntentActionPrevious:
-					_connection.Send(MMSCommand.mmsc_SKIPPREV);
+				case Consts.ActionPrevious:
+					_connection.Send(MMSCommand.SkipPrevious);
 					break;
-				case IntentActionNext:
-					_connection.Send(MMSCommand.mmsc_SKIPNEXT);
+				case Consts.ActionNext:
+					_connection.Send(MMSCommand.SkipNext);
 					break;
 				//Close Session after delete Notification
-				case DeleteNotificationAction:
+				case Consts.ActionDeleteNotification:
 					// Swiping away the notification stops the whole service, releasing the Wi-Fi
 					// lock in OnDestroy.
 					StopSelf();
@@ -452,7 +453,7 @@ namespace CymeVel.Droid.SystemAudioControls
 
 			PendingIntent pendingIntent = PendingIntent.GetActivity(ApplicationContext, 0, new Intent(ApplicationContext, typeof(MainActivity)), PendingIntentFlags.UpdateCurrent);
 			// To dissmiss notification after dissmissing create intent and assign to pending intent
-			PendingIntent deleteIntent = PendingIntent.GetService(ApplicationContext, 0, new Intent(DeleteNotificationAction), PendingIntentFlags.UpdateCurrent);
+			PendingIntent deleteIntent = PendingIntent.GetService(ApplicationContext, 0, new Intent(Consts.ActionDeleteNotification), PendingIntentFlags.UpdateCurrent);
 			MediaMetadata mediaMetadata = _mediaSession.Controller.Metadata;
 
 			// Compact indices are replaced per update in ShowOrUpdateNotification to match the
@@ -466,10 +467,10 @@ namespace CymeVel.Droid.SystemAudioControls
 					.SetShowWhen(false)
 					.SetVisibility(NotificationVisibility.Public);
 
-			_notificationPlayAction = GenerateAction(Android.Resource.Drawable.IcMediaPlay, "Play", IntentActionPlay);
-			_notificationPauseAction = GenerateAction(Android.Resource.Drawable.IcMediaPause, "Pause", IntentActionPause);
-			_notificationPrevAction = GenerateAction(Android.Resource.Drawable.IcMediaPrevious, "Previous", IntentActionPrevious);
-			_notificationNextAction = GenerateAction(Android.Resource.Drawable.IcMediaNext, "Next", IntentActionNext);
+			_notificationPlayAction = GenerateAction(Android.Resource.Drawable.IcMediaPlay, "Play", Consts.ActionPlay);
+			_notificationPauseAction = GenerateAction(Android.Resource.Drawable.IcMediaPause, "Pause", Consts.ActionPause);
+			_notificationPrevAction = GenerateAction(Android.Resource.Drawable.IcMediaPrevious, "Previous", Consts.ActionPrevious);
+			_notificationNextAction = GenerateAction(Android.Resource.Drawable.IcMediaNext, "Next", Consts.ActionNext);
 
 			// Starting action set only; each Build gets its Actions replaced with
 			// GetAvailableActions.

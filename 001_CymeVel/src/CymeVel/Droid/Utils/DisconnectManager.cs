@@ -1,6 +1,7 @@
 using Android.Content;
 using Java.Util;
 using Serilog;
+using Serilog.MMS;
 using CymeVel.Common.Managers;
 using CymeVel.MMS.Interfaces;
 

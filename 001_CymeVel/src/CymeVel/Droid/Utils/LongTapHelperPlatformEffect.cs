@@ -4,6 +4,8 @@ using System.Windows.Input;
 using CymeVel.Common.Utils;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ResolutionGroupName(LongTapHelperEffect.GroupName)]
+[assembly: Xamarin.Forms.ExportEffect(typeof(CymeVel.Droid.Utils.LongTapHelperPlatformEffect), LongTapHelperEffect.EffectName)]
 namespace CymeVel.Droid.Utils
 {
 	public class LongTapHelperPlatformEffect : PlatformEffect

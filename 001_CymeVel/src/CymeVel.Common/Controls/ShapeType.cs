@@ -1,0 +1,11 @@
+namespace CymeVel.Common.Controls
+{
+	/// <summary>
+	/// The shapes a ShapeView draws.
+	/// </summary>
+	public enum ShapeType
+	{
+		Box,
+		Circle
+	}
+}

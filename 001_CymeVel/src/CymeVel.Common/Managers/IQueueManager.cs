@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Managers
+{
+	/// <summary>
+	/// The play queue.
+	/// </summary>
+	public interface IQueueManager
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Models
+{
+	/// <summary>
+	/// An album.
+	/// </summary>
+	public class Album : MusicItem
+	{
+	}
+}

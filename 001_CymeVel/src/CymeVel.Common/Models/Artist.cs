@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Models
+{
+	/// <summary>
+	/// An artist.
+	/// </summary>
+	public class Artist : MusicItem
+	{
+	}
+}

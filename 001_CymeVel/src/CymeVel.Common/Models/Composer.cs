@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Models
+{
+	/// <summary>
+	/// A composer.
+	/// </summary>
+	public class Composer : MusicItem
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Models
+{
+	/// <summary>
+	/// All favorites of a kind.
+	/// </summary>
+	public class FavoriteAll : MusicItem
+	{
+	}
+}

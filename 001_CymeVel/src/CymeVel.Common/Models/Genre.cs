@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Models
+{
+	/// <summary>
+	/// A genre.
+	/// </summary>
+	public class Genre : MusicItem
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Models
+{
+	/// <summary>
+	/// A playlist.
+	/// </summary>
+	public class Playlist : MusicItem
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Models
+{
+	/// <summary>
+	/// A song.
+	/// </summary>
+	public class Song : MusicItem
+	{
+	}
+}

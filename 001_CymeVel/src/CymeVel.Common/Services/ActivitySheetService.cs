@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// Action sheets.
+	/// </summary>
+	public class ActivitySheetService : IActivitySheetService
+	{
+	}
+}

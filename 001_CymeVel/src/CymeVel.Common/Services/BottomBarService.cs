@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// The bottom bar.
+	/// </summary>
+	public class BottomBarService : IBottomBarService
+	{
+	}
+}

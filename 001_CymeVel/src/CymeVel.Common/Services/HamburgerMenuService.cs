@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// The side menu.
+	/// </summary>
+	public class HamburgerMenuService : IHamburgerMenuService
+	{
+	}
+}

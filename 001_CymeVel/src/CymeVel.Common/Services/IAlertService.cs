@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// Alerts.
+	/// </summary>
+	public interface IAlertService
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// The hardware back button.
+	/// </summary>
+	public interface IBackButtonService
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// The device settings.
+	/// </summary>
+	public interface IDeviceSettingsService
+	{
+	}
+}

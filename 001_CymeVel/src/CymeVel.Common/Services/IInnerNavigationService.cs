@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// Navigation inside the main page.
+	/// </summary>
+	public interface IInnerNavigationService
+	{
+	}
+}

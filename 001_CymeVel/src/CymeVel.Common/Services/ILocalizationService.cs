@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// The device language.
+	/// </summary>
+	public interface ILocalizationService
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// The screen configuration.
+	/// </summary>
+	public interface IScreenConfigurationService
+	{
+	}
+}

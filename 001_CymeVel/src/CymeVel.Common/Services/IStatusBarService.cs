@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// The status bar.
+	/// </summary>
+	public interface IStatusBarService
+	{
+	}
+}

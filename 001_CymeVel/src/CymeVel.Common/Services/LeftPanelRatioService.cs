@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// The width of the left panel.
+	/// </summary>
+	public class LeftPanelRatioService : ILeftPanelRatioService
+	{
+	}
+}

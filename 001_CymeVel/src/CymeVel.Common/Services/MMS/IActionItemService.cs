@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services.MMS
+{
+	/// <summary>
+	/// Media-server action item requests.
+	/// </summary>
+	public interface IActionItemService
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services.MMS
+{
+	/// <summary>
+	/// Media-server scene requests.
+	/// </summary>
+	public interface ISceneService
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services.MMS
+{
+	/// <summary>
+	/// Media-server streaming requests.
+	/// </summary>
+	public interface IStreamingServiceService
+	{
+	}
+}

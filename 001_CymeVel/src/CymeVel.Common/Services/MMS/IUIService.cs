@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services.MMS
+{
+	/// <summary>
+	/// Media-server UI requests.
+	/// </summary>
+	public interface IUIService
+	{
+	}
+}

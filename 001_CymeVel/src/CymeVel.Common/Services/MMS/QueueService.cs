@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services.MMS
+{
+	/// <summary>
+	/// Media-server queue requests.
+	/// </summary>
+	public class QueueService : IQueueService
+	{
+	}
+}

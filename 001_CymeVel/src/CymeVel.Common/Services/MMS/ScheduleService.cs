@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services.MMS
+{
+	/// <summary>
+	/// Media-server schedule requests.
+	/// </summary>
+	public class ScheduleService : IScheduleService
+	{
+	}
+}

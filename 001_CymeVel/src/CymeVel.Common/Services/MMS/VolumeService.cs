@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services.MMS
+{
+	/// <summary>
+	/// Media-server volume requests.
+	/// </summary>
+	public class VolumeService : IVolumeService
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// Page navigation.
+	/// </summary>
+	public class NavigationService : INavigationService
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// Servers connected to before.
+	/// </summary>
+	public class ServerHistoryService : IServerHistoryService
+	{
+	}
+}

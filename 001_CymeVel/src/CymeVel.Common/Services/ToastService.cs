@@ -1,0 +1,9 @@
+namespace CymeVel.Common.Services
+{
+	/// <summary>
+	/// Toasts.
+	/// </summary>
+	public class ToastService : IToastService
+	{
+	}
+}

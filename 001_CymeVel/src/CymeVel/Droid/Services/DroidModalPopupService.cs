@@ -1,0 +1,9 @@
+namespace CymeVel.Droid.Services
+{
+	/// <summary>
+	/// Modal pop-ups.
+	/// </summary>
+	public class DroidModalPopupService : IDroidModalPopupService
+	{
+	}
+}

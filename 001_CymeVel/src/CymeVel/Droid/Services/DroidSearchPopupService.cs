@@ -1,0 +1,9 @@
+namespace CymeVel.Droid.Services
+{
+	/// <summary>
+	/// The search pop-up.
+	/// </summary>
+	public class DroidSearchPopupService : IDroidSearchPopupService
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace CymeVel.Droid.Services
+{
+	/// <summary>
+	/// Context menus.
+	/// </summary>
+	public interface IDroidContextMenuService
+	{
+	}
+}
