@@ -23,6 +23,12 @@ namespace Android
 		private static Resources _resources;
 		private static PackageManager _packageManager;
 
+		/// <summary>The app's private files folder exists from install, as on a device.</summary>
+		static Host()
+		{
+			Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
+		}
+
 		/// <summary>The folder that holds the app's AndroidManifest.xml and Resources/.</summary>
 		public static string AppDirectory { get; set; } = AppContext.BaseDirectory;
 
