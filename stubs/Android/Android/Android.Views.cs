@@ -259,6 +259,8 @@ namespace Android.Views
 			if (!IsFocused)
 			{
 				IsFocused = true;
+				if (Context is Android.App.Activity activity)
+					activity.CurrentFocus = this;
 				FocusChange?.Invoke(this, new FocusChangeEventArgs(true));
 			}
 			return true;
@@ -269,6 +271,8 @@ namespace Android.Views
 			if (IsFocused)
 			{
 				IsFocused = false;
+				if (Context is Android.App.Activity activity && activity.CurrentFocus == this)
+					activity.CurrentFocus = null;
 				FocusChange?.Invoke(this, new FocusChangeEventArgs(false));
 			}
 		}
