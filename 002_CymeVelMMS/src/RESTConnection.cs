@@ -82,6 +82,8 @@ namespace CymeVel.MMS
             Clear();
             _ipAddress = device.IpAddress;
             _lastInstance = "";
+            // A new session starts with no failed polls, or the failures of an earlier one stop its poller at once.
+            _failedPollingCount = 0;
 
             // The handshake must finish before polling starts, or the first polls would go out
             // before the client type is set.

@@ -26,8 +26,9 @@ namespace Zeroconf
 					foreach (var record in e.Message.Answers.Concat(e.Message.AdditionalRecords))
 						records.Enqueue(record);
 				};
+				// The query goes out once the service has found the network interfaces to send it on.
+				mdns.NetworkInterfaceDiscovered += (s, e) => mdns.SendQuery(new DomainName(protocol), DnsClass.IN, DnsType.PTR);
 				mdns.Start();
-				mdns.SendQuery(new DomainName(protocol), DnsClass.IN, DnsType.PTR);
 				await Task.Delay(scanTime);
 				mdns.Stop();
 			}

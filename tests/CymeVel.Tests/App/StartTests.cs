@@ -18,6 +18,12 @@ namespace CymeVel.Tests.App
 		[Fact]
 		public void LauncherStartsSplashThenMainActivityAndClosingStopsEverything()
 		{
+			if (Host.Activities.Any())
+			{
+				// Another test's app is closed first, and its process kill let pass.
+				Host.CloseAll();
+				System.Threading.Thread.Sleep(1500);
+			}
 			var exits = 0;
 			Host.ExitAction = () => exits++;
 			var launcher = Host.FindMainLauncher(typeof(MainActivity).Assembly);

@@ -138,11 +138,11 @@ namespace CymeVel.Droid.SystemAudioControls
 			bool metadataPropertyChanged = changedPropertyNames.Intersect(RestConsts.MetadataProperties).Any();
 			bool playbackPropertyChanged = changedPropertyNames.Intersect(RestConsts.PlayingStateAndroidProperties).Any();
 			bool coverPropertyChanged = changedPropertyNames.Intersect(RestConsts.CoverProperties).Any();
-			// SingleOrDefault throws if one batch holds two TrackTime entries; the catch below
-			// then logs it and skips every update in that batch.
-			var progressChanged = e.SingleOrDefault(p => p.Property == "TrackTime");
 			try
 			{
+				// SingleOrDefault throws if one batch holds two TrackTime entries; the catch below
+				// then logs it and skips every update in that batch.
+				var progressChanged = e.SingleOrDefault(p => p.Property == "TrackTime");
 				// Progress is stored before the playback state is rebuilt so SetState uses the new
 				// position.
 				if (progressChanged != null)

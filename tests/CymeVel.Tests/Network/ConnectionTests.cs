@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using CymeVel.MMS.Interfaces;
+using CymeVel.MMS.Models;
+using Xunit;
+using static CymeVel.Tests.Network.DiscoveryTests;
+
+namespace CymeVel.Tests.Network
+{
+	public class ConnectionTests
+	{
+		private readonly IMMSConnectionManager _manager = StandIn.App<IMMSConnectionManager>();
+		private readonly IMMSConnection _connection = StandIn.App<IMMSConnection>();
+
+		[Fact]
+		public async Task ConnectSendsTheHandshakeInOrderAndRaisesConnectedOnce()
+		{
+			using (var server = StandIn.MediaServer())
+			{
+				var connected = 0;
+				EventHandler count = (s, e) => Interlocked.Increment(ref connected);
+				_manager.Connected += count;
+				try
+				{
+					Assert.True(await Connect());
+					foreach (var line in new[] { "SetEncoding \"65001\"", "SetClientType \"Android\"", "SetClientVersion \"6.1.1.0\"", "SetXMLMode \"Lists\"",
+						"SetHost \"10.77.0.2\"", "setoption dummy_all_tracks=false", "setoption supports_inputbox=true", "BrowseInstances", "SubscribeEvents", "GetStatus" })
+						Assert.True(server.Saw("tcp <- " + line), line);
+					Assert.True(_manager.HandshakeDone);
+					Assert.Equal(1, connected);
+				}
+				finally
+				{
+					_manager.Connected -= count;
+					await _manager.Disconnect();
+				}
+			}
+		}
+
+		[Fact]
+		public async Task StatusNamingAnMradServerBringsTheMradHandshakeAndZoneEvents()
+		{
+			using (var server = StandIn.MediaServer())
+			{
+				var zones = new ConcurrentQueue<string>();
+				EventHandler<string> zoneChanged = (s, zone) => zones.Enqueue(zone);
+				_connection.MradZoneChanged += zoneChanged;
+				try
+				{
+					Assert.True(await Connect("?instance=Music"));
+					Assert.True(server.Saw("tcp <- SetInstance \"Music\""));
+					foreach (var line in new[] { "SetEncoding \"65001\"", "SetClientType \"Android\"", "SetXMLMode \"Lists\"", "SubscribeEvents", "GetStatus" })
+						Assert.True(server.Saw("tcp <- mrad." + line), line);
+					Assert.True(SpinWait.SpinUntil(() => _connection.IsMradStatusReceived, 5000));
+
+					await _connection.SendToMRAD(MMSCommand.SetZone, "Den");
+					Assert.True(SpinWait.SpinUntil(() => zones.Contains("Zone_Den"), 5000));
+					Assert.Equal("Zone_Den", _connection.ActiveZone);
+				}
+				finally
+				{
+					_connection.MradZoneChanged -= zoneChanged;
+					await _manager.Disconnect();
+				}
+			}
+		}
+
+		[Fact]
+		public async Task RepliesAreMatchedToRequestsInOrderOrTimeOut()
+		{
+			using (var server = StandIn.MediaServer())
+			{
+				try
+				{
+					await Connect();
+					var zones = (await _connection.Request(MMSRequest.BrowseZones)).ConvertTo<ZonesResponse>();
+					Assert.Equal(new[] { "Living Room", "Office" }, zones.Zones.Select(z => z.Name));
+
+					server.Pause();
+					var first = _connection.Request(MMSRequest.BrowseZones);
+					Thread.Sleep(300);
+					var second = _connection.RequestFromMRAD(MMSRequest.BrowseZones);
+					Thread.Sleep(300);
+					server.Resume();
+					Assert.Equal("Living Room", (await first).ConvertTo<ZonesResponse>().Zones[0].Name);
+					Assert.Equal("Kitchen", (await second).ConvertTo<ZonesResponse>().Zones[0].Name);
+
+					_connection.Timeout = 300;
+					Assert.Equal("Response timeout", (await _connection.Request("BrowseNothing")).Error);
+				}
+				finally
+				{
+					_connection.Timeout = 16000;
+					await _manager.Disconnect();
+				}
+			}
+		}
+
+		[Fact]
+		public async Task ServerEventsAreKeptAndRaised()
+		{
+			using (StandIn.MediaServer())
+			{
+				var status = 0;
+				var ui = new ConcurrentQueue<string>();
+				var xml = new ConcurrentQueue<string>();
+				EventHandler statusReceived = (s, e) => Interlocked.Increment(ref status);
+				EventHandler<string> uiReceived = (s, e) => ui.Enqueue(e);
+				EventHandler<string> xmlReceived = (s, e) => xml.Enqueue(e);
+				_connection.StatusReceived += statusReceived;
+				_connection.UiXmlReceived += uiReceived;
+				_connection.XmlReceived += xmlReceived;
+				try
+				{
+					await Connect();
+					Assert.True(SpinWait.SpinUntil(() => status > 0, 5000));
+					Assert.Equal(("Main", "Main@10.77.0.2"), (_connection.ActiveInstance, _connection.ActiveInstanceFQN));
+					Assert.Equal(40, _connection.GetProperty<int>("Main", "Volume"));
+					Assert.Equal("Morning Light", _connection.GetInstanceProperty<string>("MetaData4"));
+
+					await _connection.Send(MMSCommand.SetVolume, 55);
+					Assert.True(SpinWait.SpinUntil(() => _connection.GetInstanceProperty<int>("Volume") == 55, 5000));
+
+					await _connection.Send(MMSCommand.PlayTitle, Guid.Empty);
+					Assert.True(SpinWait.SpinUntil(() => ui.Any(u => u.StartsWith("<MessageBox")), 5000));
+
+					await _connection.Send(MMSRequest.BrowseUsers.ToString());
+					Assert.True(SpinWait.SpinUntil(() => xml.Any(x => x.StartsWith("<Users")), 5000));
+				}
+				finally
+				{
+					_connection.StatusReceived -= statusReceived;
+					_connection.UiXmlReceived -= uiReceived;
+					_connection.XmlReceived -= xmlReceived;
+					await _manager.Disconnect();
+				}
+			}
+		}
+
+		[Fact]
+		public async Task ASendAfterAServerDropReconnectsAndDisconnectSaysExit()
+		{
+			var disconnected = 0;
+			EventHandler<DisconnectedEventArgs> counted = (s, e) => Interlocked.Increment(ref disconnected);
+			_manager.Disconnected += counted;
+			try
+			{
+				using (StandIn.MediaServer())
+					await Connect();
+				Assert.True(SpinWait.SpinUntil(() => !_connection.IsConnected, 5000));
+
+				using (var server = StandIn.MediaServer())
+				{
+					Assert.True(await _connection.Send(MMSCommand.Play));
+					Assert.True(server.Saw("tcp <- Play"));
+					Assert.True(SpinWait.SpinUntil(() => _manager.HandshakeDone, 5000));
+
+					disconnected = 0;
+					await _manager.Disconnect();
+					Assert.True(server.Saw("tcp <- Exit"));
+					Assert.True(SpinWait.SpinUntil(() => disconnected > 0, 5000));
+					Assert.False(_manager.IsConnected);
+				}
+			}
+			finally
+			{
+				_manager.Disconnected -= counted;
+			}
+		}
+
+		[Fact]
+		public async Task GetStatusAndUnsubscribeReachBothServers()
+		{
+			using (var server = StandIn.MediaServer())
+			{
+				try
+				{
+					await Connect("?instance=Music");
+					Assert.True(server.Saw("tcp <- mrad.GetStatus"));
+					Assert.True(SpinWait.SpinUntil(() => _connection.IsMradStatusReceived, 5000));
+
+					Assert.True(await _manager.GetStatus());
+					foreach (var line in new[] { "SubscribeEvents", "GetStatus", "mrad.SubscribeEvents", "mrad.GetStatus" })
+						Assert.True(server.Saw("tcp <- " + line), line);
+
+					Assert.True(await _manager.UnsubscribeEvents());
+					Assert.True(server.Saw("tcp <- SubscribeEvents False"));
+					Assert.True(server.Saw("tcp <- mrad.SubscribeEvents \"False\""));
+				}
+				finally
+				{
+					await _manager.Disconnect();
+				}
+			}
+		}
+
+		private Task<bool> Connect(string query = "")
+		{
+			var device = new MMSDevice(DiscoveryType.SameIp, ServerGuid, Client.Guid, "Stand-in Media Server", "10.77.0.2", 5004);
+			device.URL = "tcp://10.77.0.2:5004/" + query;
+			return _manager.Connect(Client, device);
+		}
+	}
+}

@@ -1,0 +1,92 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using CymeVel.MMS.Interfaces;
+using CymeVel.MMS.Models;
+using Xunit;
+using static CymeVel.Tests.Network.DiscoveryTests;
+
+namespace CymeVel.Tests.Network
+{
+	public class RestTests
+	{
+		private readonly IMMSConnectionManager _manager = StandIn.App<IMMSConnectionManager>();
+		private readonly IMMSConnection _connection = StandIn.App<IMMSConnection>();
+		private readonly IRESTConnection _rest = StandIn.App<IRESTConnection>();
+
+		[Fact]
+		public async Task ConnectStartsASessionWhosePollsBringTheProperties()
+		{
+			var changes = new ConcurrentQueue<MMSPropertyChanged>();
+			System.EventHandler<IList<MMSPropertyChanged>> changed = (s, e) => { foreach (var c in e) changes.Enqueue(c); };
+			_rest.PropertiesChanged += changed;
+			using (var server = StandIn.MediaServer())
+			{
+				try
+				{
+					await Connect();
+					foreach (var line in new[] { "SetClientType jsonApi", "GetStatus", "Mrad.SubscribeEvents true" })
+						Assert.True(server.Saw("rest 10.77.0.2 <- " + line), line);
+					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("MetaData4") == "Morning Light", 5000));
+					Assert.Contains(changes, c => c.Property == "PlayState" && c.Value == "1");
+
+					await _rest.Send(MMSCommand.SetVolume, 55);
+					Assert.True(server.Saw("rest 10.77.0.2 <- SetVolume 55"));
+					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<int>("Volume") == 55, 5000));
+					Assert.Contains(changes, c => c.Property == "Volume" && c.OldValue == "40" && c.Value == "55");
+
+					await _rest.SendToMRAD(MMSCommand.SetZone, "Den");
+					Assert.True(server.Saw("rest 10.77.0.2 <- MRAD.SetZone Den"));
+				}
+				finally
+				{
+					_rest.PropertiesChanged -= changed;
+					await _manager.Disconnect();
+				}
+			}
+		}
+
+		[Fact]
+		public async Task ChangeInstanceAndZoneAndARedirectMoveTheSession()
+		{
+			using (var server = StandIn.MediaServer())
+			{
+				try
+				{
+					await Connect();
+					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("InstanceName") == "Main", 5000));
+
+					await _rest.ChangeInstance("Music");
+					Assert.True(server.Saw("rest 10.77.0.2 <- SetInstance Music"));
+					Assert.True(server.Saw("rest 10.77.0.2 <- GetStatus"));
+					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("MRADServer") == "Amp1", 5000));
+
+					await _rest.ChangeZone("Den");
+					Assert.True(server.Saw("rest 10.77.0.2 <- MRAD.SetZone Den"));
+					Assert.True(server.Saw("rest 10.77.0.2 <- MRAD.GetStatus"));
+					Assert.Equal("Den", _rest.GetCurrentZone);
+
+					await _rest.ChangeInstance("Main");
+					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("MRADServer") == "", 5000));
+					await _connection.Request(MMSRequest.SetInstance, "Patio");
+					Assert.True(server.Saw("rest 10.77.0.2 <- SetInstance Patio@127.0.0.1"));
+					Assert.True(server.Saw("rest 127.0.0.1 <- SetClientType jsonApi"));
+					Assert.True(server.Saw("rest 127.0.0.1 <- SetInstance Patio@127.0.0.1"));
+					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("InstanceName") == "Patio", 5000));
+					Assert.Equal("127.0.0.1", _rest.GetProperty<string>("IP4List"));
+				}
+				finally
+				{
+					await _manager.Disconnect();
+				}
+			}
+		}
+
+		private Task<bool> Connect()
+		{
+			return _manager.Connect(Client, new MMSDevice(DiscoveryType.SameIp, ServerGuid, Client.Guid, "Stand-in Media Server", "10.77.0.2", 5004));
+		}
+	}
+}
