@@ -29,13 +29,13 @@ namespace CymeVel.Tests.Network
 					await Connect();
 					foreach (var line in new[] { "SetClientType jsonApi", "GetStatus", "Mrad.SubscribeEvents true" })
 						Assert.True(server.Saw("rest 10.77.0.2 <- " + line), line);
-					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("MetaData4") == "Morning Light", 5000));
-					Assert.Contains(changes, c => c.Property == "PlayState" && c.Value == "1");
+					Assert.True(SpinWait.SpinUntil(() => changes.Any(c => c.Property == "PlayState" && c.Value == "1"), 5000));
+					Assert.Equal("Morning Light", _rest.GetProperty<string>("MetaData4"));
 
 					await _rest.Send(MMSCommand.SetVolume, 55);
 					Assert.True(server.Saw("rest 10.77.0.2 <- SetVolume 55"));
-					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<int>("Volume") == 55, 5000));
-					Assert.Contains(changes, c => c.Property == "Volume" && c.OldValue == "40" && c.Value == "55");
+					Assert.True(SpinWait.SpinUntil(() => changes.Any(c => c.Property == "Volume" && c.OldValue == "40" && c.Value == "55"), 5000));
+					Assert.Equal(55, _rest.GetProperty<int>("Volume"));
 
 					await _rest.SendToMRAD(MMSCommand.SetZone, "Den");
 					Assert.True(server.Saw("rest 10.77.0.2 <- MRAD.SetZone Den"));
