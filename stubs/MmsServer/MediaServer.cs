@@ -51,6 +51,7 @@ namespace CymeVel.Stubs.MmsServer
 					["InstanceQualifiedOriginalName"] = FullName(instance),
 					["IP4List"] = HostOf(instance),
 					["MRADServer"] = instance.MRADServer ?? string.Empty,
+					["ActiveUser"] = Data.Users.FirstOrDefault() ?? string.Empty,
 					["NowPlayingGuid"] = title?.Guid.ToString() ?? string.Empty,
 					["MetaData2"] = title?.Artist ?? string.Empty,
 					["MetaData3"] = title?.Album ?? string.Empty,

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using CymeVel.MMS.Interfaces;
 using CymeVel.MMS.Models;
 using Xunit;
-using static CymeVel.Tests.Network.DiscoveryTests;
 
 namespace CymeVel.Tests.Network
 {
@@ -25,7 +24,7 @@ namespace CymeVel.Tests.Network
 				_manager.Connected += count;
 				try
 				{
-					Assert.True(await Connect());
+					Assert.True(await StandIn.Connect());
 					foreach (var line in new[] { "SetEncoding \"65001\"", "SetClientType \"Android\"", "SetClientVersion \"6.1.1.0\"", "SetXMLMode \"Lists\"",
 						"SetHost \"10.77.0.2\"", "setoption dummy_all_tracks=false", "setoption supports_inputbox=true", "BrowseInstances", "SubscribeEvents", "GetStatus" })
 						Assert.True(server.Saw("tcp <- " + line), line);
@@ -50,7 +49,7 @@ namespace CymeVel.Tests.Network
 				_connection.MradZoneChanged += zoneChanged;
 				try
 				{
-					Assert.True(await Connect("?instance=Music"));
+					Assert.True(await StandIn.Connect("?instance=Music"));
 					Assert.True(server.Saw("tcp <- SetInstance \"Music\""));
 					foreach (var line in new[] { "SetEncoding \"65001\"", "SetClientType \"Android\"", "SetXMLMode \"Lists\"", "SubscribeEvents", "GetStatus" })
 						Assert.True(server.Saw("tcp <- mrad." + line), line);
@@ -75,7 +74,7 @@ namespace CymeVel.Tests.Network
 			{
 				try
 				{
-					await Connect();
+					await StandIn.Connect();
 					var zones = (await _connection.Request(MMSRequest.BrowseZones)).ConvertTo<ZonesResponse>();
 					Assert.Equal(new[] { "Living Room", "Office" }, zones.Zones.Select(z => z.Name));
 
@@ -115,7 +114,7 @@ namespace CymeVel.Tests.Network
 				_connection.XmlReceived += xmlReceived;
 				try
 				{
-					await Connect();
+					await StandIn.Connect();
 					Assert.True(SpinWait.SpinUntil(() => status > 0, 5000));
 					Assert.Equal(("Main", "Main@10.77.0.2"), (_connection.ActiveInstance, _connection.ActiveInstanceFQN));
 					Assert.Equal(40, _connection.GetProperty<int>("Main", "Volume"));
@@ -149,7 +148,7 @@ namespace CymeVel.Tests.Network
 			try
 			{
 				using (StandIn.MediaServer())
-					await Connect();
+					await StandIn.Connect();
 				Assert.True(SpinWait.SpinUntil(() => !_connection.IsConnected, 5000));
 
 				using (var server = StandIn.MediaServer())
@@ -178,7 +177,7 @@ namespace CymeVel.Tests.Network
 			{
 				try
 				{
-					await Connect("?instance=Music");
+					await StandIn.Connect("?instance=Music");
 					Assert.True(server.Saw("tcp <- mrad.GetStatus"));
 					Assert.True(SpinWait.SpinUntil(() => _connection.IsMradStatusReceived, 5000));
 
@@ -195,13 +194,6 @@ namespace CymeVel.Tests.Network
 					await _manager.Disconnect();
 				}
 			}
-		}
-
-		private Task<bool> Connect(string query = "")
-		{
-			var device = new MMSDevice(DiscoveryType.SameIp, ServerGuid, Client.Guid, "Stand-in Media Server", "10.77.0.2", 5004);
-			device.URL = "tcp://10.77.0.2:5004/" + query;
-			return _manager.Connect(Client, device);
 		}
 	}
 }

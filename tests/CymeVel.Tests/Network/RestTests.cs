@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using CymeVel.MMS.Interfaces;
 using CymeVel.MMS.Models;
 using Xunit;
-using static CymeVel.Tests.Network.DiscoveryTests;
 
 namespace CymeVel.Tests.Network
 {
@@ -26,7 +25,7 @@ namespace CymeVel.Tests.Network
 			{
 				try
 				{
-					await Connect();
+					await StandIn.Connect();
 					foreach (var line in new[] { "SetClientType jsonApi", "GetStatus", "Mrad.SubscribeEvents true" })
 						Assert.True(server.Saw("rest 10.77.0.2 <- " + line), line);
 					Assert.True(SpinWait.SpinUntil(() => changes.Any(c => c.Property == "PlayState" && c.Value == "1"), 5000));
@@ -55,7 +54,7 @@ namespace CymeVel.Tests.Network
 			{
 				try
 				{
-					await Connect();
+					await StandIn.Connect();
 					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("InstanceName") == "Main", 5000));
 
 					await _rest.ChangeInstance("Music");
@@ -82,11 +81,6 @@ namespace CymeVel.Tests.Network
 					await _manager.Disconnect();
 				}
 			}
-		}
-
-		private Task<bool> Connect()
-		{
-			return _manager.Connect(Client, new MMSDevice(DiscoveryType.SameIp, ServerGuid, Client.Guid, "Stand-in Media Server", "10.77.0.2", 5004));
 		}
 	}
 }

@@ -5,11 +5,14 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using Android;
 using Android.App;
 using Android.Content;
 using CommonServiceLocator;
 using CymeVel.Droid;
+using CymeVel.MMS.Interfaces;
+using CymeVel.MMS.Models;
 
 namespace CymeVel.Tests.Network
 {
@@ -43,7 +46,7 @@ namespace CymeVel.Tests.Network
 			new StandIn("dotnet", Built("Cloud", "CymeVel.Stubs.Cloud") + $" --store {store}", "10.77.0.3", 443);
 
 		public static StandIn Ftp(string folder) =>
-			new StandIn("/usr/bin/python3", $"-m pyftpdlib -i 10.77.0.3 -p 21 -u cymevel -P secret -w -d {folder}", "10.77.0.3", 21);
+			new StandIn(Path.Combine(Root, "stubs/ftpd"), $"{folder} cymevel secret", "10.77.0.3", 21);
 
 		/// <summary>Writes a copy of the media server's data file with one text replaced.</summary>
 		public static string MediaServerData(string text, string replacement)
@@ -64,6 +67,21 @@ namespace CymeVel.Tests.Network
 				Host.RunPending();
 			}
 			return ServiceLocator.Current.GetInstance<T>();
+		}
+
+		/// <summary>Closes the running app, so that the next App call starts it with a new container.</summary>
+		public static void CloseApp()
+		{
+			Host.ExitAction = () => { };
+			Host.CloseAll();
+		}
+
+		/// <summary>Connects the app's connection manager to the media server, with the URL's query.</summary>
+		public static Task<bool> Connect(string query = "")
+		{
+			var device = new MMSDevice(DiscoveryType.SameIp, DiscoveryTests.ServerGuid, DiscoveryTests.Client.Guid, "Stand-in Media Server", "10.77.0.2", 5004);
+			device.URL = "tcp://10.77.0.2:5004/" + query;
+			return App<IMMSConnectionManager>().Connect(DiscoveryTests.Client, device);
 		}
 
 		public static void Run(string command)

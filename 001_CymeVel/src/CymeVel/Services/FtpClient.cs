@@ -142,7 +142,7 @@ namespace CymeVel.Services
                 response?.Close();
             }
 
-            // Any reply outside the three listed codes, including errors taken from a
+            // Any reply outside the listed codes, including errors taken from a
             // WebException, yields false.
             return response != null && _successCodes.Contains(response.StatusCode);
         }
@@ -175,7 +175,9 @@ namespace CymeVel.Services
             {
                 FtpStatusCode.ClosingControl,
                 FtpStatusCode.ClosingData,
-                FtpStatusCode.CommandOK
+                FtpStatusCode.CommandOK,
+                // MKD's own success reply, which is the last status where the closing reply is not read.
+                FtpStatusCode.PathnameCreated
             };
         }
     }
