@@ -67,6 +67,13 @@ namespace Android.OS
 			}
 		}
 
+		/// <summary>Milliseconds until the next queued item is due; -1 when none is queued.</summary>
+		internal long NextDueIn()
+		{
+			lock (_sync)
+				return MillisToNext();
+		}
+
 		/// <summary>Runs every queued item that is due now, including what they queue; returns how many ran.</summary>
 		internal int RunDue()
 		{

@@ -229,10 +229,20 @@ namespace Android
 		/// <summary>Runs the main looper's due work on the calling thread.</summary>
 		public static int RunPending() => Looper.MainLooper.RunDue();
 
-		/// <summary>Moves the host clock on and runs what became due, in order.</summary>
+		/// <summary>Moves the host clock on, running each piece of work when the clock reaches its time, in order.</summary>
 		public static void Advance(TimeSpan time)
 		{
-			SystemClock.Advance((long)time.TotalMilliseconds);
+			var end = SystemClock.UptimeMillis() + (long)time.TotalMilliseconds;
+			while (true)
+			{
+				RunPending();
+				var next = Looper.MainLooper.NextDueIn();
+				var now = SystemClock.UptimeMillis();
+				if (next < 0 || now + next > end)
+					break;
+				SystemClock.Advance(next);
+			}
+			SystemClock.Advance(Math.Max(0, end - SystemClock.UptimeMillis()));
 			RunPending();
 		}
 
