@@ -203,11 +203,12 @@ namespace Android.Widget
 
 		public void InvokeFilter(Java.Lang.ICharSequence constraint)
 		{
-			Task.Run(() =>
+			// A worker thread of its own for each request, as filtering may block for a while.
+			new System.Threading.Thread(() =>
 			{
 				var results = PerformFiltering(constraint);
 				Looper.MainLooper.Post(() => PublishResults(constraint, results ?? new FilterResults()));
-			});
+			}) { IsBackground = true }.Start();
 		}
 
 		public class FilterResults : Java.Lang.Object
