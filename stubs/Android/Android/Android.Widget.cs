@@ -273,7 +273,11 @@ namespace Android.Widget
 
 		/// <summary>The host's input: a tap on the row at the position.</summary>
 		public void PerformItemClick(int position)
-			=> ItemClick?.Invoke(this, new ItemClickEventArgs(this, GetChildAt(position), position, position));
+		{
+			// A single-choice list, as Forms makes it, checks the row before telling the listener.
+			(this as AbsListView)?.SetItemChecked(position, true);
+			ItemClick?.Invoke(this, new ItemClickEventArgs(this, GetChildAt(position), position, position));
+		}
 
 		/// <summary>The host's input: a long press on the row at the position.</summary>
 		public bool PerformItemLongClick(int position)

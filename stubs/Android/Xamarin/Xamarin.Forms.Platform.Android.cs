@@ -448,8 +448,8 @@ namespace Xamarin.Forms.Platform.Android
 		internal void Attach(ViewGroup container, AView control)
 		{
 			var type = typeof(PlatformEffect<ViewGroup, AView>);
-			type.GetMethod("SetContainer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, new object[] { container });
-			type.GetMethod("SetControl", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, new object[] { control });
+			type.GetMethod("SetContainer", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, new object[] { container });
+			type.GetMethod("SetControl", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, new object[] { control });
 		}
 	}
 }
