@@ -88,7 +88,7 @@ namespace CymeVel.MMS
             // The handshake must finish before polling starts, or the first polls would go out
             // before the client type is set.
             await Handshake();
-            StartPoller();
+            StartPoller(token);
         }
 
         /// <summary>
@@ -299,11 +299,11 @@ namespace CymeVel.MMS
         /// <summary>
         /// Polls every PollingInterval ms until Poll returns false.
         /// </summary>
-        private void StartPoller()
+        private void StartPoller(CancellationToken token)
         {
             Task.Run(async () =>
             {
-                while (await Poll(_cancellationTokenSource.Token))
+                while (await Poll(token))
                 {
                     await Task.Delay(PollingInterval);
                 }

@@ -52,10 +52,13 @@ namespace CymeVel.Stubs.MmsServer
 					string line;
 					while ((line = await reader.ReadLineAsync()) != null)
 					{
-						Console.WriteLine("tcp <- " + line);
-						if (!Handle(line))
+						lock (_server)
 						{
-							break;
+							Console.WriteLine("tcp <- " + line);
+							if (!Handle(line))
+							{
+								break;
+							}
 						}
 					}
 				}

@@ -83,12 +83,18 @@ namespace CymeVel.Stubs.MmsServer
 		}
 
 		/// <summary>
-		/// Runs the commands of one script request in order for that client's session. SetInstance of
+		/// Runs the commands of one script request in order for that client's session, one request
+		/// (or line-protocol command) at a time. SetInstance of
 		/// an instance that another host runs answers 418 with that host in Location, and stops there.
 		/// </summary>
 		private static IResult Script(MediaServer server, HttpContext context)
 		{
-			var client = Client(server, context);
+			lock (server)
+				return Script(server, context, Client(server, context));
+		}
+
+		private static IResult Script(MediaServer server, HttpContext context, RestClient client)
+		{
 			var local = context.Connection.LocalIpAddress.ToString();
 			var commands = context.Request.Path.Value.Substring("/api/script/".Length).Split('/', StringSplitOptions.RemoveEmptyEntries);
 			foreach (var command in commands)

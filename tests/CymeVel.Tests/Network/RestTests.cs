@@ -48,6 +48,25 @@ namespace CymeVel.Tests.Network
 		}
 
 		[Fact]
+		public async Task PollingResumesOnConnectAfterThePollerGaveUp()
+		{
+			using (StandIn.MediaServer())
+			{
+				await StandIn.Connect();
+				Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("InstanceName") == "Main", 5000));
+				await _manager.Disconnect();
+			}
+			Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("InstanceName") == null, 8000), "the poller gives up on a server that is gone");
+
+			using (StandIn.MediaServer())
+			{
+				await StandIn.Connect();
+				Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("InstanceName") == "Main", 5000));
+				await _manager.Disconnect();
+			}
+		}
+
+		[Fact]
 		public async Task ChangeInstanceAndZoneAndARedirectMoveTheSession()
 		{
 			using (var server = StandIn.MediaServer())
