@@ -1,5 +1,6 @@
 // Stand-in of the media server (PLAN §4): the state of its instances and amplifier, the commands
-// that change it, and the change events that go out to every session.
+// that change it, and the change events that go out to every session. Its sessions run one command
+// at a time by locking the server object.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,8 +14,6 @@ namespace CymeVel.Stubs.MmsServer
 		public const int Paused = 2;
 		public const int Playing = 3;
 		public const string ZonePrefix = "Zone_";
-
-		private readonly object _sync = new object();
 
 		public MediaServer(ServerData data)
 		{
@@ -42,30 +41,27 @@ namespace CymeVel.Stubs.MmsServer
 		/// <summary>The properties a status reports, in order.</summary>
 		public IList<KeyValuePair<string, string>> Properties(InstanceData instance)
 		{
-			lock (_sync)
+			var title = Data.Titles.Count > 0 ? Data.Titles[instance.Index] : null;
+			return new Dictionary<string, string>
 			{
-				var title = Data.Titles.Count > 0 ? Data.Titles[instance.Index] : null;
-				return new Dictionary<string, string>
-				{
-					["InstanceName"] = instance.Name,
-					["InstanceQualifiedOriginalName"] = FullName(instance),
-					["IP4List"] = HostOf(instance),
-					["MRADServer"] = instance.MRADServer ?? string.Empty,
-					["ActiveUser"] = Data.Users.FirstOrDefault() ?? string.Empty,
-					["NowPlayingGuid"] = title?.Guid.ToString() ?? string.Empty,
-					["MetaData2"] = title?.Artist ?? string.Empty,
-					["MetaData3"] = title?.Album ?? string.Empty,
-					["MetaData4"] = title?.Title ?? string.Empty,
-					["TrackDuration"] = (title?.Duration ?? 0).ToString(),
-					["TrackTime"] = "0",
-					["PlayState"] = instance.PlayState.ToString(),
-					["Volume"] = instance.Volume.ToString(),
-					["Mute"] = instance.Mute.ToString(),
-					["SkipPrevAvailable"] = (instance.Index > 0).ToString(),
-					["SkipNextAvailable"] = (instance.Index < Data.Titles.Count - 1).ToString(),
-					["PlayPauseAvailable"] = (title != null).ToString(),
-				}.ToList();
-			}
+				["InstanceName"] = instance.Name,
+				["InstanceQualifiedOriginalName"] = FullName(instance),
+				["IP4List"] = HostOf(instance),
+				["MRADServer"] = instance.MRADServer ?? string.Empty,
+				["ActiveUser"] = Data.Users.FirstOrDefault() ?? string.Empty,
+				["NowPlayingGuid"] = title?.Guid.ToString() ?? string.Empty,
+				["MetaData2"] = title?.Artist ?? string.Empty,
+				["MetaData3"] = title?.Album ?? string.Empty,
+				["MetaData4"] = title?.Title ?? string.Empty,
+				["TrackDuration"] = (title?.Duration ?? 0).ToString(),
+				["TrackTime"] = "0",
+				["PlayState"] = instance.PlayState.ToString(),
+				["Volume"] = instance.Volume.ToString(),
+				["Mute"] = instance.Mute.ToString(),
+				["SkipPrevAvailable"] = (instance.Index > 0).ToString(),
+				["SkipNextAvailable"] = (instance.Index < Data.Titles.Count - 1).ToString(),
+				["PlayPauseAvailable"] = (title != null).ToString(),
+			}.ToList();
 		}
 
 		/// <summary>
@@ -75,37 +71,34 @@ namespace CymeVel.Stubs.MmsServer
 		public bool Execute(InstanceData instance, string command, IList<string> args)
 		{
 			var before = Properties(instance);
-			lock (_sync)
+			var known = true;
+			switch (command)
 			{
-				var known = true;
-				switch (command)
-				{
-					case "Play": instance.PlayState = Playing; break;
-					case "Pause": instance.PlayState = Paused; break;
-					case "PlayPause": instance.PlayState = instance.PlayState == Playing ? Paused : Playing; break;
-					case "Stop": instance.PlayState = Stopped; break;
-					case "SkipNext": instance.Index = Math.Min(instance.Index + 1, Data.Titles.Count - 1); break;
-					case "SkipPrevious": instance.Index = Math.Max(instance.Index - 1, 0); break;
-					case "PlayTitle":
-						var index = Data.Titles.FindIndex(t => args.Count > 0 && t.Guid.ToString() == args[0]);
-						known = index >= 0;
-						if (known)
-						{
-							instance.Index = index;
-							instance.PlayState = Playing;
-						}
-						break;
-					case "SetVolume": instance.Volume = Math.Clamp(int.Parse(args[0]), 0, 100); break;
-					case "VolumeUp": instance.Volume = Math.Min(instance.Volume + 1, 100); break;
-					case "VolumeDown": instance.Volume = Math.Max(instance.Volume - 1, 0); break;
-					case "Mute": instance.Mute = args.Count > 0 ? bool.Parse(args[0]) : !instance.Mute; break;
-					default: known = false; break;
-				}
+				case "Play": instance.PlayState = Playing; break;
+				case "Pause": instance.PlayState = Paused; break;
+				case "PlayPause": instance.PlayState = instance.PlayState == Playing ? Paused : Playing; break;
+				case "Stop": instance.PlayState = Stopped; break;
+				case "SkipNext": instance.Index = Math.Min(instance.Index + 1, Data.Titles.Count - 1); break;
+				case "SkipPrevious": instance.Index = Math.Max(instance.Index - 1, 0); break;
+				case "PlayTitle":
+					var index = Data.Titles.FindIndex(t => args.Count > 0 && t.Guid.ToString() == args[0]);
+					known = index >= 0;
+					if (known)
+					{
+						instance.Index = index;
+						instance.PlayState = Playing;
+					}
+					break;
+				case "SetVolume": instance.Volume = Math.Clamp(int.Parse(args[0]), 0, 100); break;
+				case "VolumeUp": instance.Volume = Math.Min(instance.Volume + 1, 100); break;
+				case "VolumeDown": instance.Volume = Math.Max(instance.Volume - 1, 0); break;
+				case "Mute": instance.Mute = args.Count > 0 ? bool.Parse(args[0]) : !instance.Mute; break;
+				default: known = false; break;
+			}
 
-				if (!known)
-				{
-					return false;
-				}
+			if (!known)
+			{
+				return false;
 			}
 
 			foreach (var change in Properties(instance).Except(before))
@@ -118,15 +111,12 @@ namespace CymeVel.Stubs.MmsServer
 
 		public void SetZone(string zone)
 		{
-			lock (_sync)
+			if (Data.Amplifier == null || !Data.Amplifier.Zones.Contains(zone) || Data.Amplifier.ActiveZone == zone)
 			{
-				if (Data.Amplifier == null || !Data.Amplifier.Zones.Contains(zone) || Data.Amplifier.ActiveZone == zone)
-				{
-					return;
-				}
-
-				Data.Amplifier.ActiveZone = zone;
+				return;
 			}
+
+			Data.Amplifier.ActiveZone = zone;
 
 			AmplifierChanged?.Invoke("ActiveZone", ActiveZoneValue);
 		}
