@@ -1,4 +1,4 @@
-// Stand-in of the cloud services (PLAN §4), on 10.77.0.3 in stubs/lan's network, where the hosts
+// Stand-in of the cloud services, on 10.77.0.3 in stubs/lan's network, where the hosts
 // file maps the code's cloud host names: port 80 open, and over HTTPS (the certificate that
 // SSL_CERT_FILE names, its key beside it as .key) POST /api/DeviceDiscovery, answering from its data
 // file (devices.json: the last-connected devices, and the others that IncludeAll adds), and

@@ -1,4 +1,4 @@
-// Stand-in of the media server (PLAN §4): one client of the TCP line protocol. Lines end in CR LF;
+// Stand-in of the media server: one client of the TCP line protocol. Lines end in CR LF;
 // "mrad."-prefixed commands go to the amplifier; each received line is printed as "tcp <- line".
 using System;
 using System.Collections.Generic;

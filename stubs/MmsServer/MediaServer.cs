@@ -1,4 +1,4 @@
-// Stand-in of the media server (PLAN §4): the state of its instances and amplifier, the commands
+// Stand-in of the media server: the state of its instances and amplifier, the commands
 // that change it, and the change events that go out to every session. Its sessions run one command
 // at a time by locking the server object.
 using System;

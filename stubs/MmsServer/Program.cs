@@ -1,4 +1,4 @@
-// Stand-in of the media server (PLAN §4), on 10.77.0.2 in stubs/lan's network: the TCP line
+// Stand-in of the media server, on 10.77.0.2 in stubs/lan's network: the TCP line
 // protocol on 5004, HTTP on 80 (device description, REST script and poll API, cover art), and an
 // mDNS advert of _ac-mcs._tcp. State comes from its data file (server.json, or --data <file>).
 // Every received command is printed ("tcp <- …", "rest <address> <- …").

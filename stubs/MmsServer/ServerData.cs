@@ -1,4 +1,4 @@
-// Stand-in of the media server (PLAN §4): the contents of its data file, and the state it keeps.
+// Stand-in of the media server: the contents of its data file, and the state it keeps.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
