@@ -166,6 +166,7 @@ namespace CymeVel.MMS
 			_socket = socket;
 			_socket.DataReceived += SocketDataReceived;
 			_socket.Disconnected += SocketDisconnected;
+			_socket.Connected += SocketConnected;
 			_socket.ConnectionLost += SocketConnectionLost;
 			_socket.Reconnecting += SocketReconnecting;
 		}
@@ -181,27 +182,12 @@ namespace CymeVel.MMS
 			_socket.Dispose();
 		}
 
+		/// <summary>
+		/// Each connect, and each reconnect of the socket, raises Connected once through SocketConnected.
+		/// </summary>
 		public async Task<bool> Connect(string host, int port)
 		{
-			var result = await _socket.Connect(host, port);
-			if (result)
-			{
-				Connected?.Invoke(this, EventArgs.Empty);
-				// Later reconnects from the socket go through SocketConnected. This first connect
-				// raises Connected directly.
-				_socket.Connected += SocketConnected;
-
-				// IsJustConnected reads true for about 10 s after a connect.
-				Task.Run(async () =>
-				{
-					justConnected = true;
-					await Task.Delay(10000);
-					justConnected = false;
-				});
-			}
-
-			return result;
-
+			return await _socket.Connect(host, port);
 		}
 
 		public async Task Disconnect()
@@ -699,9 +685,11 @@ namespace CymeVel.MMS
 				foreach (var searchResult in _pendingRequests)
 				{
 					var pendingRequest = searchResult.Value;
-					// Only the first waiter of each key is woken. Any others keep waiting until
-					// Timeout.
-					pendingRequest.First.Value.Monitor.Set();
+					// Every waiter of each key is woken, so none waits until Timeout.
+					foreach (var waiter in pendingRequest)
+					{
+						waiter.Monitor.Set();
+					}
 					pendingRequest.Clear();
 				}
 

@@ -454,9 +454,13 @@ namespace CymeVel.MMS
             await Send(commands);
         }
 
+        /// <summary>
+        /// Records the instance before sending, so a redirect's handshake selects it on the new host.
+        /// </summary>
         public async Task ChangeInstance(string instanceName)
         {
             (_logger.InContext(nameof(ChangeInstance))).Information("Setting instance to {0}", instanceName);
+            _lastInstance = instanceName;
             
             var commands = new List<string>();
             commands.Add($"SetInstance {instanceName}");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -15,25 +16,39 @@ namespace CymeVel.Tests.Network
 		private readonly IMMSConnection _connection = StandIn.App<IMMSConnection>();
 
 		[Fact]
-		public async Task ConnectSendsTheHandshakeInOrderAndRaisesConnectedOnce()
+		public async Task ConnectSendsTheHandshakeInOrderAndRaisesConnectedOncePerConnect()
 		{
+			var refused = Stopwatch.StartNew();
+			Assert.False(await StandIn.Connect(), "no server yet");
+			Assert.True(refused.ElapsedMilliseconds < 5000, "a refused connect ends before Timeout");
+
 			using (var server = StandIn.MediaServer())
 			{
 				var connected = 0;
+				var socketConnected = 0;
 				EventHandler count = (s, e) => Interlocked.Increment(ref connected);
+				EventHandler countSocket = (s, e) => Interlocked.Increment(ref socketConnected);
 				_manager.Connected += count;
+				_connection.Connected += countSocket;
 				try
 				{
 					Assert.True(await StandIn.Connect());
 					foreach (var line in new[] { "SetEncoding \"65001\"", "SetClientType \"Android\"", "SetClientVersion \"6.1.1.0\"", "SetXMLMode \"Lists\"",
 						"SetHost \"10.77.0.2\"", "setoption dummy_all_tracks=false", "setoption supports_inputbox=true", "BrowseInstances", "SubscribeEvents", "GetStatus" })
 						Assert.True(server.Saw("tcp <- " + line), line);
-					Assert.True(_manager.HandshakeDone);
-					Assert.Equal(1, connected);
+					Assert.True(SpinWait.SpinUntil(() => _manager.HandshakeDone && connected == 1, 5000));
+					Assert.Equal(1, socketConnected);
+
+					await _manager.Disconnect();
+					Assert.True(await StandIn.Connect());
+					Assert.True(server.Saw("tcp <- GetStatus"));
+					Assert.True(SpinWait.SpinUntil(() => connected == 2, 5000));
+					Assert.Equal(2, socketConnected);
 				}
 				finally
 				{
 					_manager.Connected -= count;
+					_connection.Connected -= countSocket;
 					await _manager.Disconnect();
 				}
 			}
@@ -89,6 +104,12 @@ namespace CymeVel.Tests.Network
 
 					_connection.Timeout = 300;
 					Assert.Equal("Response timeout", (await _connection.Request("BrowseNothing")).Error);
+					_connection.Timeout = 16000;
+
+					var pending = new[] { _connection.Request("BrowseNowhere"), _connection.Request("BrowseNowhere") };
+					Assert.True(server.Saw("tcp <- BrowseNowhere") && server.Saw("tcp <- BrowseNowhere"), "both sent, so both waiting");
+					await _manager.Disconnect();
+					Assert.True(Task.WaitAll(pending, 3000), "every waiter returns when the connection goes");
 				}
 				finally
 				{

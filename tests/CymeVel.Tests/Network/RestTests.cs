@@ -94,6 +94,11 @@ namespace CymeVel.Tests.Network
 					Assert.True(server.Saw("rest 127.0.0.1 <- SetInstance Patio@127.0.0.1"));
 					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("InstanceName") == "Patio", 5000));
 					Assert.Equal("127.0.0.1", _rest.GetProperty<string>("IP4List"));
+
+					await _rest.ChangeInstance("Music@10.77.0.2");
+					Assert.True(server.Saw("rest 127.0.0.1 <- SetInstance Music@10.77.0.2"));
+					Assert.True(server.Saw("rest 10.77.0.2 <- SetInstance Music@10.77.0.2"), "the redirect selects the instance asked for");
+					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("InstanceName") == "Music", 5000));
 				}
 				finally
 				{

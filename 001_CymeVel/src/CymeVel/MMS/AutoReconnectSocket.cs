@@ -75,8 +75,8 @@ namespace CymeVel.MMS
                     _port = port;
                     var monitor = new AutoResetEvent(false);
 
-                    // The connect runs on another task and signals the event only on success. If
-                    // it throws, the wait below lasts the full Timeout.
+                    // The connect runs on another task and signals the event when it ends, whether
+                    // it succeeded or failed; the wait below lasts at most Timeout.
                     TryConnectAsynchronously(monitor);
                     WaitForConnection(monitor);
 
@@ -254,23 +254,25 @@ namespace CymeVel.MMS
                     {
                         _socket.Connect(_host, _port);
                     }
-
-                    monitor.Set();
                 }
                 catch (Exception exception)
                 {
                     _logger.InContext(nameof(TryConnectAsynchronously)).Error(exception, "Exception while connecting to {0}:{1}", _host, _port);
+                }
+                finally
+                {
+                    monitor.Set();
                 }
             });
         }
 
         private void WaitForConnection(AutoResetEvent monitor)
         {
-            // On timeout, closing abandons the pending connect. The replacement socket is
-            // unconnected, so Connect returns false.
-            if (!monitor.WaitOne(Timeout))
+            // On timeout, closing abandons the pending connect; a socket whose connect failed
+            // cannot connect again. The replacement socket is unconnected, so Connect returns false.
+            if (!monitor.WaitOne(Timeout) || !_socket.Connected)
             {
-                _logger.InContext(nameof(WaitForConnection)).Warning("Connection with {0}:{1} timed-out", _host, _port);
+                _logger.InContext(nameof(WaitForConnection)).Warning("Connection with {0}:{1} failed or timed-out", _host, _port);
                 try
                 {
                     // Wrap in locks as socket.Close() is/can be called in multiple threads, which is not allowed (yet apparently not implemented as such)
