@@ -133,7 +133,7 @@ namespace CymeVel.Stubs.MmsServer
 			RestClients.GetOrAdd(context.Request.Query["clientId"].ToString() + context.Connection.LocalIpAddress,
 				_ => new RestClient { Instance = server.FirstInstanceAt(context.Connection.LocalIpAddress.ToString()) });
 
-		/// <summary>A REST session: its instance and the events not yet polled, the latest one per property.</summary>
+		/// <summary>A REST session: its instance and the events not yet polled, in order.</summary>
 		private class RestClient
 		{
 			private readonly List<RestEvent> _events = new List<RestEvent>();
@@ -144,7 +144,6 @@ namespace CymeVel.Stubs.MmsServer
 			{
 				lock (_events)
 				{
-					_events.RemoveAll(e => e.name == name);
 					_events.Add(new RestEvent { name = name, value = value });
 				}
 			}

@@ -68,6 +68,10 @@ namespace Android.App
 		{
 		}
 
+		protected internal virtual void OnNewIntent(Intent intent)
+		{
+		}
+
 		protected internal virtual void OnPause()
 		{
 		}

@@ -1,5 +1,6 @@
 // Stand-in for the Android host (Mono.Android's Android.Media and Android.Media.Session): the members
-// CymeVel uses; the session keeps what it is given, and the host's volume keys reach its volume provider.
+// CymeVel uses; the session keeps what it is given, the host's volume keys reach its volume provider, and
+// its controller's transport controls (a media button) reach its callback.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -161,6 +162,29 @@ namespace Android.Media.Session
 		public PlaybackState PlaybackState => _session.PlaybackState;
 
 		public MediaMetadata Metadata => _session.Metadata;
+
+		public TransportControls GetTransportControls() => new TransportControls(_session);
+
+		/// <summary>The system's transport controls and media buttons: each goes to the session's callback.</summary>
+		public sealed class TransportControls : Java.Lang.Object
+		{
+			private readonly MediaSession _session;
+
+			internal TransportControls(MediaSession session)
+			{
+				_session = session;
+			}
+
+			public void Play() => _session.SessionCallback?.OnPlay();
+
+			public void Pause() => _session.SessionCallback?.OnPause();
+
+			public void Stop() => _session.SessionCallback?.OnStop();
+
+			public void SkipToNext() => _session.SessionCallback?.OnSkipToNext();
+
+			public void SkipToPrevious() => _session.SessionCallback?.OnSkipToPrevious();
+		}
 	}
 
 	/// <summary>Keeps its metadata, playback state, active flag and volume provider.</summary>
@@ -210,6 +234,25 @@ namespace Android.Media.Session
 
 		public abstract class Callback : Java.Lang.Object
 		{
+			public virtual void OnPlay()
+			{
+			}
+
+			public virtual void OnPause()
+			{
+			}
+
+			public virtual void OnStop()
+			{
+			}
+
+			public virtual void OnSkipToNext()
+			{
+			}
+
+			public virtual void OnSkipToPrevious()
+			{
+			}
 		}
 
 		public sealed class Token : Java.Lang.Object

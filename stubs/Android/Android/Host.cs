@@ -20,6 +20,7 @@ namespace Android
 		private static readonly Dictionary<Type, Service> _services = new Dictionary<Type, Service>();
 		private static readonly Dictionary<string, Java.Lang.Object> _systemServices = new Dictionary<string, Java.Lang.Object>();
 		private static int _startId;
+		private static bool _inBackground;
 		private static Resources _resources;
 		private static PackageManager _packageManager;
 
@@ -79,12 +80,26 @@ namespace Android
 		public static Type FindMainLauncher(Assembly assembly)
 			=> assembly.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
 
-		/// <summary>Starts an activity on the main looper: the top one pauses, the new one is created, started and resumed.</summary>
+		/// <summary>
+		/// Starts an activity on the main looper: the top one pauses, the new one is created, started and resumed.
+		/// A SingleTop activity that is already on top gets the intent through OnNewIntent instead.
+		/// </summary>
 		internal static void StartActivity(Intent intent)
 		{
 			Looper.MainLooper.Post(() =>
 			{
 				var previous = Activities.LastOrDefault();
+				if (previous?.GetType() == intent.Component && previous.GetType().GetCustomAttribute<ActivityAttribute>()?.LaunchMode == LaunchMode.SingleTop)
+				{
+					if (_inBackground)
+						previous.OnStart();
+					else
+						previous.OnPause();
+					previous.OnNewIntent(intent);
+					previous.OnResume();
+					_inBackground = false;
+					return;
+				}
 				previous?.OnPause();
 				var activity = (Activity)Activator.CreateInstance(intent.Component);
 				lock (_sync)
@@ -92,6 +107,7 @@ namespace Android
 				activity.OnCreate(null);
 				activity.OnStart();
 				activity.OnResume();
+				_inBackground = false;
 				if (previous != null)
 				{
 					previous.OnStop();
@@ -107,6 +123,7 @@ namespace Android
 			var top = Activities.LastOrDefault();
 			top?.OnPause();
 			top?.OnStop();
+			_inBackground = true;
 		}
 
 		/// <summary>The user returns to the app: the top activity starts and resumes.</summary>
@@ -115,6 +132,7 @@ namespace Android
 			var top = Activities.LastOrDefault();
 			top?.OnStart();
 			top?.OnResume();
+			_inBackground = false;
 		}
 
 		internal static void Finish(Activity activity)

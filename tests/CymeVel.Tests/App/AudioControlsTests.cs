@@ -31,6 +31,7 @@ namespace CymeVel.Tests.App
 		{
 			using (var server = StandIn.MediaServer())
 			{
+				// The first poll holds two statuses (the session's handshake and the instance it follows), so two TrackTime entries.
 				await StandIn.Connect();
 				Assert.True(SpinWait.SpinUntil(() => Shown?.LargeIcon?.Width == 4, 5000), "notification with the server's cover");
 				Assert.Equal(("Morning Light", "The Harbour - Tides"), (Shown.Title, Shown.Text));
@@ -50,12 +51,19 @@ namespace CymeVel.Tests.App
 				Assert.True(Shown.UsesChronometer);
 				Assert.Equal("Elapsed time", Shown.SubText);
 				Assert.Equal(PlaybackStateCode.Playing, MediaSession.Current.Controller.PlaybackState.State);
-				await StandIn.App<IMMSConnectionManager>().Disconnect();
+
+				// The tap on the notification brings back the running MainActivity, as its SingleTop launch mode says.
+				var manager = StandIn.App<IMMSConnectionManager>();
+				Shown.ContentIntent.Send();
+				Host.RunPending();
+				Assert.Single(Host.Activities.OfType<CymeVel.Droid.MainActivity>());
+				Assert.Same(manager, StandIn.App<IMMSConnectionManager>());
+				await manager.Disconnect();
 			}
 		}
 
 		[Fact]
-		public async Task IntentsBecomeCommandsAndDeleteStopsTheServiceAndItsWifiLock()
+		public async Task IntentsAndTransportControlsBecomeCommandsAndDeleteStopsTheServiceAndItsWifiLock()
 		{
 			using (var server = StandIn.MediaServer())
 			{
@@ -64,6 +72,14 @@ namespace CymeVel.Tests.App
 					(Consts.ActionStop, "Stop"), (Consts.ActionNext, "SkipNext"), (Consts.ActionPrevious, "SkipPrevious") })
 				{
 					Application.Context.StartService(new Intent(action));
+					Assert.True(server.Saw("rest 10.77.0.2 <- " + command), command);
+				}
+
+				var controls = MediaSession.Current.Controller.GetTransportControls();
+				foreach (var (press, command) in new (Action, string)[] { (controls.Play, "Play"), (controls.Pause, "Pause"), (controls.Stop, "Stop"),
+					(controls.SkipToNext, "SkipNext"), (controls.SkipToPrevious, "SkipPrevious") })
+				{
+					press();
 					Assert.True(server.Saw("rest 10.77.0.2 <- " + command), command);
 				}
 

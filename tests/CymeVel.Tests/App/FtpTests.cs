@@ -21,6 +21,8 @@ namespace CymeVel.Tests.App
 				Assert.True(await ftp.CreateDirectory("logs/2026/12"));
 				Assert.True(Directory.Exists(Path.Combine(folder, "logs/2026/12")));
 				Assert.True(await ftp.CreateDirectory("logs/2026/12"));
+				Assert.True(await ftp.CreateDirectory("/logs/2027"));
+				Assert.True(Directory.Exists(Path.Combine(folder, "logs/2027")));
 
 				var local = Path.GetTempFileName();
 				File.WriteAllText(local, "hello");

@@ -89,11 +89,14 @@ namespace CymeVel.Tests.App
 			Log.Logger.Error("crash " + mark);
 
 			Assert.Contains("crash " + mark, _logs.GetHockeyAppLogs());
+			Log.Logger.Debug("after reading " + mark);
+			Assert.Contains("after reading " + mark, Read());
 
 			foreach (var file in Directory.GetFiles(LoggerSettings.HockeyAppLogsDirectory))
 				File.Delete(file);
 			Assert.StartsWith("Could not read " + LoggerSettings.HockeyAppLogsDirectory, _logs.GetHockeyAppLogs());
-			LogsService.StartLogger();
+			Log.Logger.Debug("after the error " + mark);
+			Assert.Contains("after the error " + mark, Read());
 		}
 	}
 }

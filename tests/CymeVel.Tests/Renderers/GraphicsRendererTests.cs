@@ -137,9 +137,9 @@ namespace CymeVel.Tests.Renderers
 			var canvas = new Canvas();
 			frame.Draw(canvas);
 			Assert.Equal((0f, 0f, 100f, 50f, 10f), (canvas.Clip.RoundRects[0].Rect.Left, canvas.Clip.RoundRects[0].Rect.Top, canvas.Clip.RoundRects[0].Rect.Right, canvas.Clip.RoundRects[0].Rect.Bottom, canvas.Clip.RoundRects[0].Rx));
-			element.CornerRadius = 4;
+			element.CornerRadius = 6;
 			frame.Draw(canvas);
-			Assert.Equal(16f, canvas.Clip.RoundRects[0].Ry);
+			Assert.Equal(12f, canvas.Clip.RoundRects[0].Ry);
 
 			var slider = Render<VolumeSliderRenderer>(new VolumeSlider()).Control;
 			Assert.Equal("volume_slider_thumb", slider.Thumb.ResourceName);

@@ -73,14 +73,17 @@ namespace CymeVel.Tests.Renderers
 		[Fact]
 		public void SearchBoxFiltersTheLastPhraseIntoRowsAndRunsTheSearch()
 		{
-			var box = new DroidAutoCompleteTextBox();
-			var text = Render<AutoCompleteTextBoxRenderer>(box).Control;
 			var queried = new ConcurrentQueue<string>();
-			box.GetHintsFunc = phrase =>
+			// Bound before the renderer exists, as a page's binding does.
+			var box = new DroidAutoCompleteTextBox
 			{
-				queried.Enqueue(phrase);
-				return Task.FromResult<IEnumerable<MusicItem>>(new MusicItem[] { new Artist { Name = "The Harbour" }, new Album { Name = "Harbour Lights", SecondaryName = "The Harbour" }, new Playlist { Name = "Mix" } });
+				GetHintsFunc = phrase =>
+				{
+					queried.Enqueue(phrase);
+					return Task.FromResult<IEnumerable<MusicItem>>(new MusicItem[] { new Artist { Name = "The Harbour" }, new Album { Name = "Harbour Lights", SecondaryName = "The Harbour" }, new Playlist { Name = "Mix" } });
+				}
 			};
+			var text = Render<AutoCompleteTextBoxRenderer>(box).Control;
 
 			text.Text = "Har";
 			Thread.Sleep(100);
@@ -113,6 +116,10 @@ namespace CymeVel.Tests.Renderers
 
 			box.Clear();
 			Assert.Equal(string.Empty, text.Text);
+
+			box.GetHintsFunc = null;
+			text.Text = "bol";
+			Assert.True(SpinWait.SpinUntil(() => { Host.RunPending(); return !text.IsPopupShowing; }, 5000), "no function, no suggestions");
 		}
 
 		[Fact]

@@ -28,7 +28,8 @@ namespace CymeVel.Common.Controls
 		public event EventHandler<object> ItemDelete;
 
 		/// <summary>
-		/// Raised with the item's old and new index.
+		/// Raised with the dragged row's position and the position of the row it was dropped on,
+		/// as the native list counts its rows (the header row first), not the items' indices.
 		/// </summary>
 		public event EventHandler<(int From, int To)> ItemMoved;
 

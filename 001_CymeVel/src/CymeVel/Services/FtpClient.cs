@@ -87,9 +87,9 @@ namespace CymeVel.Services
                 try
                 {
                     bool rvResult = true;
-                    // A leading or doubled '/' yields empty segments, so paths like "//a" are
-                    // requested; "a/b" becomes "/a", then "/a/b".
-                    string[] paths = dirPath.Split('/');
+                    // Empty segments from a leading or doubled '/' are skipped; "a/b" becomes "/a",
+                    // then "/a/b".
+                    string[] paths = dirPath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
                     string dirToCreate = string.Empty;
 
                     foreach (string path in paths)

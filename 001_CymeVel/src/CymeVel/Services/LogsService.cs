@@ -156,7 +156,7 @@ namespace CymeVel.Services
         {
             try
             {
-                // The logger is stopped so the file can be read, and it is not restarted here.
+                // The logger is stopped so the file can be read, and restarted afterwards.
                 StopLogger();
 
                 var directoryInfo = new DirectoryInfo(LoggerSettings.HockeyAppLogsDirectory);
@@ -165,6 +165,10 @@ namespace CymeVel.Services
             catch (Exception e)
             {
                 return $"Could not read {LoggerSettings.HockeyAppLogsDirectory}\n{e}";
+            }
+            finally
+            {
+                StartLogger();
             }
         }
     }

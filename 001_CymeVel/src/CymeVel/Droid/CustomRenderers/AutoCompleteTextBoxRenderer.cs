@@ -163,9 +163,9 @@ namespace CymeVel.Droid.CustomRenderers
                 IEnumerable<MusicItem> items = new List<MusicItem>();
                 if (_lastPhrase == filterTest)
                 {
-                    // Blocks on the hint function's task; if FilterFunc is unset, items ends up
-                    // null.
-                    items = this.FilterFunc?.Invoke(filterTest).Result;
+                    // Blocks on the hint function's task; an unset FilterFunc gives no
+                    // suggestions.
+                    items = this.FilterFunc?.Invoke(filterTest).Result ?? items;
                 }
 
                 return new Filter.FilterResults
@@ -213,7 +213,7 @@ namespace CymeVel.Droid.CustomRenderers
             base.OnElementChanged(e);
 
             // The native control is built only once; later element changes only move the
-            // ClearRequested subscription.
+            // ClearRequested subscription and hand on the hint function.
             if (Control == null)
             {
                 AutoCompleteItemsAdapter adapter = new AutoCompleteItemsAdapter(Context);
@@ -254,6 +254,8 @@ namespace CymeVel.Droid.CustomRenderers
             if (e.NewElement != null)
             {
                 e.NewElement.ClearRequested += ClearRequested;
+                // A hint function set before the renderer existed reaches the filter here.
+                ((Control.Adapter as AutoCompleteItemsAdapter).Filter as AutoCompleteItemsFilter).FilterFunc = e.NewElement.GetHintsFunc;
             }
         }
 

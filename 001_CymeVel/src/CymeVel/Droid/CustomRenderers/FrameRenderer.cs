@@ -25,16 +25,11 @@ namespace CymeVel.Droid.CustomRenderers
         private void DrawCanvas(Canvas canvas)
         {
             // A corner radius of -1 means the element left it unset, so the default is used.
+            // ClipToBorder converts the radius from device-independent units to pixels.
             var cornerRadius = Element.CornerRadius;
             if (cornerRadius == UndefinedCornerRadius)
             {
                 cornerRadius = DefaultCornerRadius;
-            }
-            else
-            {
-                // Set radii are converted from device-independent units to pixels here, and
-                // ClipToBorder converts again, so a set radius passes through ToPixels twice.
-                cornerRadius = Forms.Context.ToPixels(cornerRadius);
             }
 
             // Clipping happens after the base draw, so it limits later drawing on this canvas, not

@@ -140,9 +140,8 @@ namespace CymeVel.Droid.SystemAudioControls
 			bool coverPropertyChanged = changedPropertyNames.Intersect(RestConsts.CoverProperties).Any();
 			try
 			{
-				// SingleOrDefault throws if one batch holds two TrackTime entries; the catch below
-				// then logs it and skips every update in that batch.
-				var progressChanged = e.SingleOrDefault(p => p.Property == "TrackTime");
+				// A batch may hold several TrackTime entries; the last one is the newest.
+				var progressChanged = e.LastOrDefault(p => p.Property == "TrackTime");
 				// Progress is stored before the playback state is rebuilt so SetState uses the new
 				// position.
 				if (progressChanged != null)
