@@ -61,6 +61,8 @@ namespace CymeVel.Tests.App
 		[Fact]
 		public async Task SendLogsUploadsTheZippedLogFolderOrGivesTheError()
 		{
+			var mark = Guid.NewGuid().ToString();
+			Log.Logger.Verbose("server " + mark);
 			var store = Directory.CreateTempSubdirectory().FullName;
 			using (var cloud = StandIn.Cloud(store))
 			{
@@ -72,7 +74,8 @@ namespace CymeVel.Tests.App
 				using (var archive = ZipFile.OpenRead(zip))
 				{
 					Assert.Contains(archive.Entries, e => e.FullName == DateTime.Now.ToString("yyyyMMdd") + ".log");
-					Assert.Contains(archive.Entries, e => e.FullName.StartsWith("ServerLogs"));
+					using (var serverLog = new StreamReader(archive.GetEntry("ServerLogs/" + DateTime.Now.ToString("yyyyMMdd") + ".log").Open()))
+						Assert.Contains("server " + mark, serverLog.ReadToEnd());
 				}
 			}
 
