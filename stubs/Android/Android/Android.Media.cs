@@ -229,6 +229,14 @@ namespace Android.Media.Session
 
 		public void SetPlaybackState(PlaybackState state) => PlaybackState = state;
 
+		/// <summary>Ends the session: it is no longer active, and media and volume keys no longer reach it.</summary>
+		public void Release()
+		{
+			Active = false;
+			if (Current == this)
+				Current = null;
+		}
+
 		/// <summary>The host's input: a hardware volume key while the session plays remotely.</summary>
 		public void PressVolumeKey(Adjust direction) => VolumeProvider?.OnAdjustVolume(direction);
 

@@ -306,9 +306,15 @@ namespace Android.Views
 		public void Layout(int width, int height)
 		{
 			Measure(MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.Exactly));
+			Layout(0, 0, MeasuredWidth, MeasuredHeight);
+		}
+
+		/// <summary>Places the view at the bounds its parent chose, whatever it measured, as a Forms renderer lays out its control.</summary>
+		public void Layout(int left, int top, int right, int bottom)
+		{
 			var (oldWidth, oldHeight) = (Width, Height);
-			Width = MeasuredWidth;
-			Height = MeasuredHeight;
+			Width = right - left;
+			Height = bottom - top;
 			if (oldWidth != Width || oldHeight != Height)
 				OnSizeChanged(Width, Height, oldWidth, oldHeight);
 		}

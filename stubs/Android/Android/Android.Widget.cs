@@ -396,6 +396,8 @@ namespace Android.Text
 	public enum InputTypes
 	{
 		ClassText = 1,
+		ClassNumber = 2,
+		TextVariationPassword = 0x80,
 		TextFlagNoSuggestions = 0x80000
 	}
 

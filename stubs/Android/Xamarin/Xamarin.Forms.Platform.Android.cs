@@ -293,6 +293,10 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			if (Control == null && e.NewElement != null)
 				SetNativeControl(new EditText(Context));
+			// The input type comes from the element's keyboard and password mode.
+			if (e.NewElement != null)
+				Control.InputType = (e.NewElement.Keyboard == Keyboard.Numeric ? global::Android.Text.InputTypes.ClassNumber : global::Android.Text.InputTypes.ClassText)
+					| (e.NewElement.IsPassword ? global::Android.Text.InputTypes.TextVariationPassword : 0);
 			base.OnElementChanged(e);
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Android;
@@ -85,12 +86,26 @@ namespace CymeVel.Tests.App
 
 				var wifi = (WifiManager)Application.Context.GetSystemService(Context.WifiService);
 				Assert.Contains(wifi.Locks, l => l.IsHeld);
+				var session = MediaSession.Current;
+				Assert.True(SpinWait.SpinUntil(() => session.Active, 5000));
 				Application.Context.StartService(new Intent(Consts.ActionDeleteNotification));
 				Assert.Null(Host.GetService<AudioControlsService>());
 				Assert.DoesNotContain(wifi.Locks, l => l.IsHeld);
+
+				// The session and the connection's handler go with the service; a restarted service has one of each.
+				Assert.Equal((false, null), (session.Active, MediaSession.Current));
+				Assert.Equal(0, ConnectionLostHandlers());
+				Application.Context.StartService(new Intent(Application.Context, typeof(AudioControlsService)));
+				Assert.Equal(1, ConnectionLostHandlers());
+				Assert.NotSame(session, MediaSession.Current);
 				await StandIn.App<IMMSConnectionManager>().Disconnect();
 			}
 		}
+
+		/// <summary>How many audio control services the connection's ConnectionLost reaches.</summary>
+		private static int ConnectionLostHandlers() =>
+			((EventHandler)typeof(CymeVel.MMS.MMSConnection).GetField("ConnectionLost", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StandIn.App<IMMSConnection>()))
+				?.GetInvocationList().Count(h => h.Target is AudioControlsService) ?? 0;
 
 		[Fact]
 		public async Task VolumeKeysAndAbsoluteVolumeReachTheServerAndItsVolumeComesBack()

@@ -13,6 +13,8 @@ namespace CymeVel.Tests.App
 		public void UnhandledExceptionsAreLogged()
 		{
 			StandIn.CloseApp();
+			var runtimeHandler = new EndingHandler();
+			Java.Lang.Thread.DefaultUncaughtExceptionHandler = runtimeHandler;
 			StandIn.App<CymeVel.Common.App>();
 			var mark = Guid.NewGuid().ToString();
 
@@ -22,7 +24,9 @@ namespace CymeVel.Tests.App
 			handlers.Last()(AppDomain.CurrentDomain, new UnhandledExceptionEventArgs("second " + mark, true));
 			Assert.Equal(handlers.Length - 1, AppHandlers().Length);
 
-			Java.Lang.Thread.DefaultUncaughtExceptionHandler.UncaughtException(new Java.Lang.Thread(7), new Java.Lang.Throwable("java " + mark));
+			var javaException = new Java.Lang.Throwable("java " + mark);
+			Java.Lang.Thread.DefaultUncaughtExceptionHandler.UncaughtException(new Java.Lang.Thread(7), javaException);
+			Assert.Same(javaException, runtimeHandler.Ended);
 
 			Assert.True(AndroidEnvironment.RaiseThrowable(new InvalidOperationException("raised " + mark)));
 			Assert.False(AndroidEnvironment.RaiseThrowable(new InvalidOperationException("again " + mark)));
@@ -36,6 +40,14 @@ namespace CymeVel.Tests.App
 			Assert.Contains("Java unhandled exception occured: Thread id: 7 Message: \"java " + mark, log);
 			Assert.Contains("raised " + mark, log);
 			Assert.DoesNotContain("again " + mark, log);
+		}
+
+		/// <summary>The runtime's default handler, which ends the app.</summary>
+		private class EndingHandler : Java.Lang.Object, Java.Lang.Thread.IUncaughtExceptionHandler
+		{
+			public Java.Lang.Throwable Ended { get; private set; }
+
+			public void UncaughtException(Java.Lang.Thread thread, Java.Lang.Throwable ex) => Ended = ex;
 		}
 
 		/// <summary>The app's handlers of the runtime's unhandled-exception event.</summary>

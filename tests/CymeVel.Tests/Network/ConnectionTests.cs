@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using CymeVel.MMS.Interfaces;
@@ -189,6 +190,38 @@ namespace CymeVel.Tests.Network
 			{
 				_manager.Disconnected -= counted;
 			}
+		}
+
+		[Fact]
+		public async Task ALateDisconnectOfAReplacedSocketLeavesTheNewConnection()
+		{
+			using (var server = StandIn.MediaServer())
+			{
+				var socket = new LateSocket();
+				Assert.True(await socket.Connect("10.77.0.2", 5004));
+				var first = socket.Current;
+				await socket.Disconnect();
+				Assert.True(await socket.Connect("10.77.0.2", 5004));
+
+				// The first socket's receive failure comes in after the new connect.
+				await socket.LateDisconnect(first);
+				Assert.True(socket.IsConnected);
+				Assert.True(await socket.Send("GetStatus\r\n"));
+				Assert.True(server.Saw("tcp <- GetStatus"));
+				await socket.Disconnect();
+			}
+		}
+
+		/// <summary>The app's socket, with the disconnect that a receive callback of a socket it already replaced makes.</summary>
+		private class LateSocket : CymeVel.MMS.AutoReconnectSocket
+		{
+			public LateSocket() : base(Serilog.Log.Logger)
+			{
+			}
+
+			public object Current => typeof(CymeVel.MMS.AutoReconnectSocket).GetField("_socket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
+
+			public Task LateDisconnect(object replaced) => Disconnect((DisposableSocket)replaced, CymeVel.MMS.Enums.MMSDisconnectReason.DataReceivingFailure);
 		}
 
 		[Fact]

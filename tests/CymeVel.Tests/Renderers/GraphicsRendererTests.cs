@@ -46,7 +46,15 @@ namespace CymeVel.Tests.Renderers
 
 			wheel.Layout(200, 120);
 			Assert.Equal((120, 120), (wheel.Width, wheel.Height));
-			Assert.Contains(Drawn(wheel), c => c.StartsWith("DrawArc 8,8,112,112 ") && c.EndsWith(" 120 #FF0000FF"));
+			Assert.Contains(Drawn(wheel), c => c.StartsWith("DrawArc 13,13,107,107 ") && c.EndsWith(" 120 #FF0000FF"));
+			wheel.Text = "12%\nloading";
+			Assert.Equal(new[] { "DrawText 12% 45 56", "DrawText loading 25 76" }, Drawn(wheel).Where(c => c.StartsWith("DrawText")));
+
+			// Laid out wider, then taller, than it measured (as a rotation does): the circle stays round and centred.
+			wheel.Layout(0, 0, 200, 120);
+			Assert.Contains(Drawn(wheel), c => c.StartsWith("DrawArc 53,13,147,107 "));
+			wheel.Layout(0, 0, 120, 200);
+			Assert.Contains(Drawn(wheel), c => c.StartsWith("DrawArc 13,53,107,147 "));
 
 			var redraws = wheel.InvalidateCount;
 			Host.Advance(TimeSpan.FromMilliseconds(50));
@@ -74,7 +82,7 @@ namespace CymeVel.Tests.Renderers
 			var wheel = Render<ProgressBarRenderer>(element).Control;
 			wheel.Layout(100, 100);
 			Assert.False(wheel.IsSpinning);
-			Assert.Contains("DrawArc 6,6,94,94 -90 180 #FF0000FF", Drawn(wheel));
+			Assert.Contains("DrawArc 11,11,89,89 -90 180 #FF0000FF", Drawn(wheel));
 
 			element.RimColor = Color.Red;
 			element.BarColor = Color.Lime;
@@ -83,7 +91,7 @@ namespace CymeVel.Tests.Renderers
 			element.BarWidth = 9;
 			element.ProgressValue = 90;
 			Assert.Equal(("#FFFF0000", "#FF00FF00", "#FF0000FF", 2f, 9f), (wheel.RimColor.ToString(), wheel.BarColor.ToString(), wheel.CircleColor.ToString(), wheel.RimWidth, wheel.BarWidth));
-			Assert.Contains("DrawArc 6,6,94,94 -90 90 #FF00FF00", Drawn(wheel));
+			Assert.Contains("DrawArc 11,11,89,89 -90 90 #FF00FF00", Drawn(wheel));
 		}
 
 		[Fact]

@@ -40,7 +40,7 @@ namespace CymeVel.Tests.Renderers
 		{
 			var box = new TextBox { ReturnType = ReturnType.Search };
 			var edit = Render<TextBoxRenderer>(box).Control;
-			Assert.Equal((Resource.Drawable.edit_text_border, InputTypes.TextFlagNoSuggestions), (edit.BackgroundResource, edit.InputType));
+			Assert.Equal((Resource.Drawable.edit_text_border, InputTypes.ClassText | InputTypes.TextFlagNoSuggestions), (edit.BackgroundResource, edit.InputType));
 			Assert.Equal((ImeAction.Search, "Resend"), (edit.ImeOptions, edit.Hint));
 
 			var completed = 0;
@@ -68,6 +68,10 @@ namespace CymeVel.Tests.Renderers
 			Assert.Null(edit.Typeface);
 			box.IsPassword = true;
 			Assert.NotNull(edit.Typeface);
+
+			// A box made in password mode, or with a number keyboard, keeps that input type.
+			Assert.Equal(InputTypes.ClassText | InputTypes.TextVariationPassword | InputTypes.TextFlagNoSuggestions, Render<TextBoxRenderer>(new TextBox { IsPassword = true }).Control.InputType);
+			Assert.Equal(InputTypes.ClassNumber | InputTypes.TextFlagNoSuggestions, Render<TextBoxRenderer>(new TextBox { Keyboard = Keyboard.Numeric }).Control.InputType);
 		}
 
 		[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Android.Views;
 using Android.Widget;
 using CymeVel.Common.Controls;
@@ -107,6 +108,37 @@ namespace CymeVel.Tests.Renderers
 			Assert.Equal(300f, cell.GetX());
 			Host.Advance(TimeSpan.FromMilliseconds(750));
 			Assert.Equal(0f, cell.GetX());
+
+			// Flung away to the left, then dragged back a little before the rows reset and let go without a fling: it stays hidden.
+			foreach (var (from, moves) in new[] { (290f, new[] { 270f, 200f, 100f }), (100f, new[] { 120f }) })
+			{
+				var press = MotionEvent.Obtain(0, 0, MotionEventActions.Down, from, 10, 0);
+				cell.DispatchTouchEvent(press);
+				rows.DispatchTouchEvent(press);
+				foreach (var x in moves)
+					rows.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Move, x, 10, 0));
+				rows.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, moves.Last(), 10, 0));
+				Host.Advance(TimeSpan.FromMilliseconds(200));
+			}
+			Assert.Equal(new object[] { items[1], items[1] }, deleted);
+			Assert.Equal(-300f, cell.GetX());
+
+			// A page's list closed: its disposed renderer is not kept by the handler every list shares.
+			var closed = ClosedSwipeList();
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			GC.Collect();
+			Assert.False(closed.IsAlive);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static WeakReference ClosedSwipeList()
+		{
+			var list = List(Items("A"));
+			list.SwipeAvailable = true;
+			var renderer = Render<ExtendedListViewRenderer>(list);
+			renderer.Dispose();
+			return new WeakReference(renderer);
 		}
 
 		[Fact]

@@ -43,6 +43,7 @@ namespace CymeVel.Droid
         public static MainActivity Instance { get; private set; }
 
         private DisconnectManager _disconnectManager;
+        private Thread.IUncaughtExceptionHandler _defaultUncaughtExceptionHandler;
 
         public event EventHandler<Android.Content.Res.Configuration> DeviceConfigurationChanged;
         public event EventHandler<System.Action> BackButtonPressed;
@@ -85,6 +86,8 @@ namespace CymeVel.Droid
         public void UncaughtException(Thread thread, Java.Lang.Throwable ex)
         {
             Log.Logger.Fatal("Java unhandled exception occured: Thread id: {0} Message: {1}", thread.Id, ex.Message);
+            // The handler this one replaced ends the app, as it would have without this one.
+            _defaultUncaughtExceptionHandler?.UncaughtException(thread, ex);
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions,
@@ -204,6 +207,7 @@ namespace CymeVel.Droid
             // Forms and the crash handlers are set up before LoadApp, which starts the shared app.
             Xamarin.Forms.Forms.Init(this, savedInstanceState);
             AndroidEnvironment.UnhandledExceptionRaiser += OnAndroidUnhandledException;
+            _defaultUncaughtExceptionHandler = Java.Lang.Thread.DefaultUncaughtExceptionHandler;
             Java.Lang.Thread.DefaultUncaughtExceptionHandler = this;
 
             LoadApp();

@@ -125,11 +125,13 @@ namespace CymeVel.MMS
         }
 
         /// <summary>
-        /// The disconnect finishes after this returns, so callers cannot wait for it.
+        /// The disconnect finishes after this returns, so callers cannot wait for it. The fresh
+        /// socket the disconnect leaves is closed too.
         /// </summary>
         public async void Dispose()
         {
             await Disconnect();
+            _socket.Close();
         }
 
         protected async Task Disconnect(DisposableSocket socket, MMSDisconnectReason reason)
@@ -140,11 +142,13 @@ namespace CymeVel.MMS
                 {
                     try
                     {
-                        // The finally below still replaces the socket on this early return. Only
-                        // ConnectionLost is raised here, not Disconnected.
+                        // The finally below still replaces the current socket on this early return,
+                        // and the socket is closed so its handle is released. Only ConnectionLost
+                        // is raised here, not Disconnected.
                         if (socket.IsDisposed || !socket.Connected)
                         {
                             _logger.InContext(nameof(Disconnect)).Debug("Already disconnected");
+                            socket.Close();
                             RaiseEvent(ConnectionLost);
                             return;
                         }
@@ -158,9 +162,13 @@ namespace CymeVel.MMS
                     }
                     finally
                     {
-                        // The socket is always replaced, so the next Connect starts from an unused
-                        // socket even if Shutdown or Close threw.
-                        RecreateSocket();
+                        // The current socket is always replaced, so the next Connect starts from an
+                        // unused socket even if Shutdown or Close threw. A socket already replaced
+                        // leaves the newer one alone.
+                        if (socket == _socket)
+                        {
+                            RecreateSocket();
+                        }
                     }
 
                     _logger.InContext(nameof(Disconnect)).Debug("Socket disconnected");
@@ -246,13 +254,15 @@ namespace CymeVel.MMS
 
         private void TryConnectAsynchronously(AutoResetEvent monitor)
         {
+            // Taken now, so a replacement made after the wait timed out is never connected here.
+            var socket = _socket;
             Task.Run(() =>
             {
                 try
                 {
-                    if (!_socket.Connected)
+                    if (!socket.Connected)
                     {
-                        _socket.Connect(_host, _port);
+                        socket.Connect(_host, _port);
                     }
                 }
                 catch (Exception exception)

@@ -48,7 +48,8 @@ namespace CymeVel.Services
                     // sends whatever the stream yields.
                     request.ContentLength = file.Length;
 
-                    Stream requestStream = request.GetRequestStream();
+                    // Disposed on a failure too, which closes its data connection.
+                    using Stream requestStream = request.GetRequestStream();
 
                     using (FileStream fileStream = File.OpenRead(filePath))
                     {
@@ -126,9 +127,9 @@ namespace CymeVel.Services
                 // e.Response is null when no FTP reply was received (for example on a timeout),
                 // and the status check then throws.
                 response = (FtpWebResponse)e.Response;
-                // For MKD, status 553 is treated as "directory already exists", so repeated
-                // creation counts as success.
-                if (request.Method == WebRequestMethods.Ftp.MakeDirectory && response.StatusCode == FtpStatusCode.ActionNotTakenFilenameNotAllowed)
+                // For MKD, status 550 or 553 is treated as "directory already exists", so repeated
+                // creation, or creation below an existing level, counts as success.
+                if (request.Method == WebRequestMethods.Ftp.MakeDirectory && (response.StatusCode == FtpStatusCode.ActionNotTakenFilenameNotAllowed || response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable))
                 {
                     return true;
                 }

@@ -102,13 +102,19 @@ namespace CymeVel.Services
                 string date = DateTime.Now.ToString(DateFormat);
                 string logFile = FileHelper.GetPath(CleanseFileNameForSubmission($"{Xamarin.Forms.Device.RuntimePlatform}_{Xamarin.Forms.Device.Idiom}_{_deviceInfoService.Name}_{_deviceInfoService.Id}_{date}.zip"));
 
-                // The file sinks are closed so the zip sees complete log files; logging is
-                // restarted before the upload, so events written in between only reach the
-                // console.
+                // The file sinks are closed so the zip sees complete log files, and logging is
+                // restarted right after the zip, even when it fails; events written in between
+                // only reach the console.
                 StopLogger();
-                // The zip is written outside LogsDirectory, so it does not try to include itself.
-                ZipFile.CreateFromDirectory(LoggerSettings.LogsDirectory, logFile);
-                StartLogger();
+                try
+                {
+                    // The zip is written outside LogsDirectory, so it does not try to include itself.
+                    ZipFile.CreateFromDirectory(LoggerSettings.LogsDirectory, logFile);
+                }
+                finally
+                {
+                    StartLogger();
+                }
 
                 using (var client = new System.Net.WebClient())
                 {

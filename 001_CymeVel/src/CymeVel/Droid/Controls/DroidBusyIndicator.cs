@@ -323,12 +323,14 @@ namespace CymeVel.Droid.Controls
             // centred.
             var verticalTextOffset = (textHeight / 2) - _textPaint.Descent();
 
+            // Each line sits one text height below the one before, and the block is centred.
+            var lineIndex = 0;
             foreach (var line in _splitText)
             {
                 float horizontalTextOffset = _textPaint.MeasureText(line) / 2;
                 canvas.DrawText(line,
                     Width / 2 - horizontalTextOffset,
-                    Height / 2 + verticalTextOffset,
+                    Height / 2 + verticalTextOffset + (lineIndex++ - (_splitText.Length - 1) / 2f) * textHeight,
                     _textPaint);
             }
 
@@ -353,10 +355,10 @@ namespace CymeVel.Droid.Controls
         }
 
         /// <summary>
-        /// Half of the longer side's excess is added to Padding on each side. The circle sits
-        /// 1.5×BarWidth inside the edges and the rim BarWidth inside. The contour lies outside the
-        /// rim by half of each stroke, so the strokes touch. For BarWidth 6 and width 100: circle
-        /// 9–91, rim 6–94.
+        /// The bounds take Padding plus half of the longer side's excess on each side; Padding
+        /// itself is left as it is. The circle sits 1.5×BarWidth inside those edges and the rim
+        /// BarWidth inside. The contour lies outside the rim by half of each stroke, so the strokes
+        /// touch. For Padding 5, BarWidth 6 and width 100: circle 14–86, rim 11–89.
         /// </summary>
         private void SetupBounds()
         {
@@ -369,20 +371,20 @@ namespace CymeVel.Droid.Controls
             var paddingLeft = (Padding.Left + (xOffset / 2));
             var paddingRight = (Padding.Right + (xOffset / 2));
 
-            Padding = new Xamarin.Forms.Thickness(paddingLeft, paddingTop, paddingRight, paddingBottom);
+            var padding = new Xamarin.Forms.Thickness(paddingLeft, paddingTop, paddingRight, paddingBottom);
 
             var width = Width;
             var height = Height;
 
-            _innerCircleBounds = new RectF(PaddingLeft + (1.5f * BarWidth),
-                PaddingTop + (1.5f * BarWidth),
-                width - PaddingRight - (1.5f * BarWidth),
-                height - PaddingBottom - (1.5f * BarWidth));
+            _innerCircleBounds = new RectF((float)padding.Left + (1.5f * BarWidth),
+                (float)padding.Top + (1.5f * BarWidth),
+                width - (float)padding.Right - (1.5f * BarWidth),
+                height - (float)padding.Bottom - (1.5f * BarWidth));
 
-            _circleBounds = new RectF(PaddingLeft + BarWidth,
-                PaddingTop + BarWidth,
-                width - PaddingRight - BarWidth,
-                height - PaddingBottom - BarWidth);
+            _circleBounds = new RectF((float)padding.Left + BarWidth,
+                (float)padding.Top + BarWidth,
+                width - (float)padding.Right - BarWidth,
+                height - (float)padding.Bottom - BarWidth);
 
             _circleOuterContour = new RectF(_circleBounds.Left - (RimWidth / 2.0f) - (ContourSize / 2.0f),
                 _circleBounds.Top - (RimWidth / 2.0f) - (ContourSize / 2.0f),

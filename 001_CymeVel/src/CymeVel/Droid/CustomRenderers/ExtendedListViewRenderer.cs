@@ -113,6 +113,14 @@ namespace CymeVel.Droid.CustomRenderers
       Control.ScrollStateChanged += ListViewScrollStateChanged;
     }
 
+    protected override void Dispose(bool disposing)
+    {
+      // The swipe handler is shared by every list, so a closed list's renderer leaves it here.
+      if (disposing)
+        ListItemSwipeHandler.Instance.ItemSwiped -= InstanceItemSwiped;
+      base.Dispose(disposing);
+    }
+
     protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
       base.OnElementPropertyChanged(sender, e);
@@ -246,8 +254,8 @@ namespace CymeVel.Droid.CustomRenderers
           }
         }
 
-        // A position past every group maps to item 0.
-        return 0;
+        // A position past every group, such as a footer, maps to no item.
+        return DefaultIndex;
       }
       return position - 1;
     }

@@ -25,7 +25,8 @@ namespace CymeVel.Droid.CustomRenderers
 				// The border drawable replaces the platform underline background.
 				Control.SetBackgroundResource (Resource.Drawable.edit_text_border);
 
-				Control.InputType = (AndroidKeyboardFlags.TextFlagNoSuggestions);
+				// Added to the input type the keyboard and password mode gave, so neither is lost.
+				Control.InputType |= AndroidKeyboardFlags.TextFlagNoSuggestions;
                 SetTextColor();
             }
 

@@ -121,12 +121,14 @@ namespace CymeVel.Droid.SystemAudioControls
 		public override void OnDestroy()
 		{
 			_started = false;
-			// ConnectionLost is subscribed in Start but not removed here.
 			_connection.PropertiesChanged -= PropertiesChanged;
 			_volumeService.VolumeChanged -= VolumeChanged;
 			_volumeService.MaxVolumeChanged -= MaxVolumeChanged;
+			_mmsConnection.ConnectionLost -= ConnectionLost;
 			StopNotification();
 			ReleaseWifiLock();
+			// The session ends with the service; a new service makes its own in OnCreate.
+			_mediaSession?.Release();
 			base.OnDestroy();
 		}
 

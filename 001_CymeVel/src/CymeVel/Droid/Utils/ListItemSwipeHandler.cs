@@ -248,7 +248,7 @@ namespace CymeVel.Droid.Utils
         /// right. Left from a negative offset hides to the left. A fling against the offset returns
         /// the row to 0. Otherwise distance decides, with integer division: for width 900, a row
         /// starting at rest hides once it is at 300 or more and returns below that. A row starting
-        /// hidden right stays hidden only at 600 or more.
+        /// hidden right stays hidden only at 600 or more, one starting hidden left at -600 or less.
         /// </summary>
         private void ProcessViewPosition(View item)
         {
@@ -323,7 +323,7 @@ namespace CymeVel.Droid.Utils
                                                         }
                                                         else
                                                         {
-                                                            AnimateView(item, AnimatePosition.LeftVisible);
+                                                            AnimateView(item, AnimatePosition.LeftInvisible);
                                                         }
                                                     }
                                                 }
