@@ -77,8 +77,8 @@ namespace CymeVel.MMS
                 // below replace when present.
                 var device = new LocalDevice
                 {
-                    Id = zeroConfHost.DisplayName,
-                    Name = zeroConfHost.Id,
+                    Id = zeroConfHost.Id,
+                    Name = zeroConfHost.DisplayName,
                     IpAddress = zeroConfHost.IPAddress,
                     Port = protocol.Value.Port > 0 ? protocol.Value.Port : 5004
                 };

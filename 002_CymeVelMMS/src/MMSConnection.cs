@@ -147,9 +147,10 @@ namespace CymeVel.MMS
 		#endregion
 
 		/// <summary>
-		/// Waiters are keyed by the reply name from GetCommandKey and queued oldest first.
+		/// Waiters are keyed by the reply name from GetCommandKey and queued oldest first. Keys
+		/// ignore case, so an ackPickItem waiter is found under AckPickItem and the other way round.
 		/// </summary>
-		private Dictionary<string, LinkedList<PendingRequest>> _pendingRequests = new Dictionary<string, LinkedList<PendingRequest>>();
+		private Dictionary<string, LinkedList<PendingRequest>> _pendingRequests = new Dictionary<string, LinkedList<PendingRequest>>(StringComparer.OrdinalIgnoreCase);
 
 		private ConcurrentDictionary<string, InstanceProperties> _properties = new ConcurrentDictionary<string, InstanceProperties>();
 

@@ -128,6 +128,9 @@ namespace CymeVel.MMS
             _mmsConnection.StatusReceived -= MMSConnectionStatusReceived;
             _mmsConnection.MradStatusReceived -= MMSConnectionZoneChangeReceived;
             _mmsConnection.MradZoneChanged -= MMSConnectionActiveZoneChangedReceived;
+            // The poll loop ends and the HTTP client is released with the connection.
+            _cancellationTokenSource?.Cancel();
+            _httpClient.Dispose();
         }
 
         /// <summary>
@@ -155,7 +158,7 @@ namespace CymeVel.MMS
                 string url = string.Format(CommandUrlFormat, _ipAddress, "script/" + joinCommands, SessionGuid.ToString());
 
                 _logger.Debug("REST sending: {0}", url);
-                HttpResponseMessage result = await _httpClient.GetAsync(url);
+                using HttpResponseMessage result = await _httpClient.GetAsync(url);
                 _logger.Debug("REST finished sending: {0}", url);
 
                 // A redirect (302, 307 or 418) moves the session to the host in Location: state is
@@ -440,11 +443,12 @@ namespace CymeVel.MMS
 
         /// <summary>
         /// Selects the zone and its source, then refreshes both MRAD and normal status in one
-        /// request.
+        /// request. Records the zone first, as ChangeZone does.
         /// </summary>
         public async Task ChangeZoneAndSource(string zone)
         {
             (_logger.InContext(nameof(ChangeZoneAndSource))).Information("Setting zone to {0} and selecting its source", zone);
+            _lastZone = zone;
 
             var commands = new List<string>();
             commands.Add($"MRAD.SetZone {zone}");

@@ -116,6 +116,11 @@ namespace CymeVel.Stubs.MmsServer
 				case "SetZone" when mrad:
 					_server.SetZone(args[0]);
 					break;
+				case "AckPickItem":
+				case "ackPickItem":
+					// A picked item is confirmed.
+					Write($"AckPickItem {string.Join(" ", args)}");
+					break;
 				default:
 					if (!mrad && !_server.Execute(_instance, name, args) && name == "PlayTitle")
 					{

@@ -16,7 +16,7 @@ namespace CymeVel.MMS.Models
         [XmlAttribute("name")]
         public string Name { get; set; }
 
-        [XmlAttribute("eventId")]
+        [XmlAttribute("id")]
         public string Id { get; set; }
 
         /// <summary>

@@ -46,12 +46,12 @@ namespace CymeVel.MMS.Models
         }
 
         /// <summary>
-        /// Never returns null. A missing or unparsable utcNow falls back to the local DateTime.Now.
+        /// Never returns null. A missing or unparsable utcNow falls back to DateTime.UtcNow.
         /// </summary>
         public DateTime? GetUtcNow()
         {
             if (string.IsNullOrEmpty(UtcNowString) || !DateTime.TryParse(UtcNowString, out DateTime result))
-                result = DateTime.Now;
+                result = DateTime.UtcNow;
 
             return result;
         }

@@ -40,7 +40,7 @@ namespace CymeVel.MMS.Utils
                     request.ContentType = contentType;
                     request.Accept = contentType;
 
-                    var response = await request.GetResponseAsync();
+                    using var response = await request.GetResponseAsync();
 
                     using (var sr = new StreamReader(response.GetResponseStream()))
                     {
@@ -50,6 +50,8 @@ namespace CymeVel.MMS.Utils
                 }
                 catch (Exception ex)
                 {
+                    // An error status comes with its response, which is closed here.
+                    (ex as WebException)?.Response?.Dispose();
                     (_logger.InContext(nameof(Get))).Error(ex, "Could not prepare GET request, url: {0}, content-type: {1}", url, contentType);
                     return string.Empty;
                 }
@@ -99,7 +101,7 @@ namespace CymeVel.MMS.Utils
                         sw.Write(data);
                     }
 
-                    var response = await request.GetResponseAsync();
+                    using var response = await request.GetResponseAsync();
                     using (var sr = new StreamReader(response.GetResponseStream()))
                     {
                         var entireString = await sr.ReadToEndAsync();
@@ -109,6 +111,8 @@ namespace CymeVel.MMS.Utils
                 }
                 catch (Exception ex)
                 {
+                    // An error status comes with its response, which is closed here.
+                    (ex as WebException)?.Response?.Dispose();
                     (_logger.InContext(nameof(Send))).Error(ex, "Could not prepare GET request, url: {0}, content-type: {1}", url, contentType);
                     return string.Empty;
                 }

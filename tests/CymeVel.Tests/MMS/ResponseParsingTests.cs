@@ -53,6 +53,11 @@ namespace CymeVel.Tests.MMS
 			Assert.Equal(3, picks.Total);
 			Assert.Single(picks.Items);
 
+			var groups = Reply(logger, "<ZoneGroups><ZoneGroup name=\"Downstairs\"><vol><zone name=\"Kitchen\" id=\"1\" on=\"1\" /><zone name=\"Kitchen\" id=\"2\" on=\"0\" /></vol></ZoneGroup></ZoneGroups>").ConvertTo<ZoneGroupsResponse>();
+			var kitchens = groups.ZoneGroups[0].VolumeGroup;
+			Assert.Equal(("1", "2"), (kitchens[0].Id, kitchens[1].Id));
+			Assert.False(MMSZoneGroupZone.AreEqual(kitchens[0], kitchens[1]));
+
 			Assert.Null(Reply(logger, "<Zones><Zone").ConvertTo<ZonesResponse>());
 			Assert.Null(Reply(logger, "").ConvertTo<ZonesResponse>());
 		}

@@ -93,6 +93,7 @@ namespace CymeVel.Tests.Network
 					await StandIn.Connect();
 					var zones = (await _connection.Request(MMSRequest.BrowseZones)).ConvertTo<ZonesResponse>();
 					Assert.Equal(new[] { "Living Room", "Office" }, zones.Zones.Select(z => z.Name));
+					Assert.Equal("AckPickItem Anna", (await _connection.Request(MMSRequest.AckPickItem, "Anna")).Response);
 
 					server.Pause();
 					var first = _connection.Request(MMSRequest.BrowseZones);

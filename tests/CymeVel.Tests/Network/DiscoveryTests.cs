@@ -45,6 +45,13 @@ namespace CymeVel.Tests.Network
 				Assert.Equal((ServerGuid, "Stand-in Media Server", DiscoveryType.mDNS), (device.Guid, device.Description, device.ReasonCode));
 				Assert.Equal(("10.77.0.2", 5004), (device.IpAddress, device.Port));
 			}
+
+			// A host of another brand is listed with its own name and id.
+			using (StandIn.MediaServer(StandIn.MediaServerData("\"Brand\": \"Mirage\"", "\"Brand\": \"Other\"")))
+			{
+				var host = Assert.Single(await StandIn.App<IMDnsService>().DiscoverDevices(3000));
+				Assert.Equal(("Stand-in Media Server", "10.77.0.2"), (host.Name, host.Id));
+			}
 		}
 
 		[Fact]

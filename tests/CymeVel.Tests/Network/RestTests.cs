@@ -48,6 +48,57 @@ namespace CymeVel.Tests.Network
 		}
 
 		[Fact]
+		public async Task AnMradZoneChangeSelectsTheZoneAndItsSourceOnce()
+		{
+			using (var server = StandIn.MediaServer())
+			{
+				try
+				{
+					await StandIn.Connect("?instance=Music");
+					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<string>("MRADServer") == "Amp1" && _connection.IsMradStatusReceived, 5000));
+
+					await _connection.SendToMRAD(MMSCommand.SetZone, "Den");
+					foreach (var line in new[] { "MRAD.SetZone Den", "MRAD.SetSource", "MRAD.GetStatus", "GetStatus" })
+						Assert.True(server.Saw("rest 10.77.0.2 <- " + line), line);
+					Assert.Equal("Den", _rest.GetCurrentZone);
+
+					// The same zone reported again is not selected again.
+					await _connection.SendToMRAD(MMSCommand.GetStatus);
+					Assert.True(server.Saw("tcp <- mrad.GetStatus"));
+					Assert.False(server.Saw("rest 10.77.0.2 <- MRAD.SetSource", 3000));
+				}
+				finally
+				{
+					await _manager.Disconnect();
+				}
+			}
+		}
+
+		[Fact]
+		public async Task ADisposedSessionStopsPolling()
+		{
+			using (StandIn.MediaServer())
+			{
+				try
+				{
+					await StandIn.Connect();
+					Assert.True(SpinWait.SpinUntil(() => _rest.GetProperty<int>("Volume") == 40, 5000));
+
+					((CymeVel.MMS.RESTConnection)_rest).Dispose();
+					await _connection.Send(MMSCommand.SetVolume, 55);
+					Assert.True(SpinWait.SpinUntil(() => _connection.GetInstanceProperty<int>("Volume") == 55, 5000));
+					Thread.Sleep(1500);
+					Assert.Equal(40, _rest.GetProperty<int>("Volume"));
+				}
+				finally
+				{
+					await _manager.Disconnect();
+					StandIn.CloseApp();
+				}
+			}
+		}
+
+		[Fact]
 		public async Task PollingResumesOnConnectAfterThePollerGaveUp()
 		{
 			using (StandIn.MediaServer())
