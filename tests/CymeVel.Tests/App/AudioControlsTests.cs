@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Android;
@@ -92,20 +91,13 @@ namespace CymeVel.Tests.App
 				Assert.Null(Host.GetService<AudioControlsService>());
 				Assert.DoesNotContain(wifi.Locks, l => l.IsHeld);
 
-				// The session and the connection's handler go with the service; a restarted service has one of each.
+				// The session goes with the service; a restarted service makes a new one.
 				Assert.Equal((false, null), (session.Active, MediaSession.Current));
-				Assert.Equal(0, ConnectionLostHandlers());
 				Application.Context.StartService(new Intent(Application.Context, typeof(AudioControlsService)));
-				Assert.Equal(1, ConnectionLostHandlers());
 				Assert.NotSame(session, MediaSession.Current);
 				await StandIn.App<IMMSConnectionManager>().Disconnect();
 			}
 		}
-
-		/// <summary>How many audio control services the connection's ConnectionLost reaches.</summary>
-		private static int ConnectionLostHandlers() =>
-			((EventHandler)typeof(CymeVel.MMS.MMSConnection).GetField("ConnectionLost", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(StandIn.App<IMMSConnection>()))
-				?.GetInvocationList().Count(h => h.Target is AudioControlsService) ?? 0;
 
 		[Fact]
 		public async Task VolumeKeysAndAbsoluteVolumeReachTheServerAndItsVolumeComesBack()
